@@ -1,0 +1,23 @@
+/// <summary>
+/// SCENE01-SCENE10 are 0-9 and END01-END06 are 10-15.
+/// </summary>
+public enum STORY_SCENE
+{
+	NONE = -1,
+	SCENE01,
+	SCENE02,
+	SCENE03,
+	SCENE04,
+	SCENE05,
+	SCENE06,
+	SCENE07,
+	SCENE08,
+	SCENE09,
+	SCENE10,
+	END01,
+	END02,
+	END03,
+	END04,
+	END05,
+	END06
+}
