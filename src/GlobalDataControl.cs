@@ -732,10 +732,10 @@ public class GlobalDataControl : MonoBehaviour {
 			saveData.scene[saveData.nextno-1].date
 			;
 			
-		// Scene keys are consecutive enum values starting at PLAYINGSCN01KEY, so scene n is stored
-		// under PLAYINGSCN01KEY + n - 1.
+		// Scene keys are consecutive enum values starting at SCENEDATA01KEY, so scene n is stored
+		// under SCENEDATA01KEY + n - 1.
 		pref.SetCipherData(
-			(PLAYERDATA)((int)PLAYERDATA.PLAYINGSCN01KEY+(saveData.nextno-1)),
+			(PLAYERDATA)((int)PLAYERDATA.SCENEDATA01KEY+(saveData.nextno-1)),
 			sceneClear
 		);
 
@@ -897,7 +897,7 @@ public class GlobalDataControl : MonoBehaviour {
 				saveData.scene[i].time+","+
 				saveData.scene[i].date;
 			pref.SetCipherData(
-				(PLAYERDATA)((int)PLAYERDATA.PLAYINGSCN01KEY+i),sceneClear);
+				(PLAYERDATA)((int)PLAYERDATA.SCENEDATA01KEY+i),sceneClear);
 		}
 		pref.SetCipherData( PLAYERDATA.PLAYINGNEXTNOKEY,   saveData.nextno.ToString() );
 		pref.SetCipherData( PLAYERDATA.PLAYINGENDNOKEY,    saveData.endno.ToString() );
@@ -953,7 +953,7 @@ public class GlobalDataControl : MonoBehaviour {
 			saveData.scene[i] = new GlobalDataControl.SCENE();
 			//保存してあるクリア状況などを読み込む
 			string sceneClear = pref.GetCipherData(
-				(PLAYERDATA)((int)PLAYERDATA.PLAYINGSCN01KEY+i),string.Empty);
+				(PLAYERDATA)((int)PLAYERDATA.SCENEDATA01KEY+i),string.Empty);
 			// An absent record leaves a blank scene. A short or unparsable one is caught and also
 			// reset to blank.
 			if(sceneClear==string.Empty){ continue; }

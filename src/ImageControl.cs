@@ -68,7 +68,7 @@ public class ImageControl : MonoBehaviour
 	public void initNowBGImage(BACKGROUND bg_no)
 	{
 		//BACKGROUNDではない値が来たら、何もしない
-		if((int)bg_no < 0 || (int)bg_no > (int)BACKGROUND.BG9) return;
+		if((int)bg_no < 0 || (int)bg_no > (int)BACKGROUND.SCENE10) return;
 
 		//現在表示中の背景No = 渡された背景No なら、何もしない
 		if(this.nowbgno == bg_no) return;
@@ -135,9 +135,9 @@ public class ImageControl : MonoBehaviour
 	{
 		int len = 0;
 
-		if((int)bg_no >= 0 && (int)bg_no <= (int)BACKGROUND.BG9){
+		if((int)bg_no >= 0 && (int)bg_no <= (int)BACKGROUND.SCENE10){
 			// Indexed by the BACKGROUND value, so the table needs one entry per value from 0
-			// through BG9; the range check above keeps out-of-range values at 0.
+			// through SCENE10; the range check above keeps out-of-range values at 0.
 			len = this.bglayercount[(int)bg_no];
 		}
 
@@ -157,7 +157,7 @@ public class ImageControl : MonoBehaviour
 	//キャラNoに応じた、アトラスを返却
 	public UIAtlas getCHImageAtlas(CHARACTER ch_no)
 	{
-		if(ch_no == CHARACTER.CH1) return this.chatlas1;
+		if(ch_no == CHARACTER.DETECTIVE) return this.chatlas1;
 		else if(ch_no == CHARACTER.ASSISTANT) return this.chatlas2;
 		else if(ch_no == CHARACTER.OTHER || ch_no == CHARACTER.OTHER2 || ch_no == CHARACTER.OTHER5
 		        || ch_no == CHARACTER.OTHER6 || ch_no == CHARACTER.OTHER7 || ch_no == CHARACTER.OTHER8) return this.otatlas;
@@ -170,13 +170,13 @@ public class ImageControl : MonoBehaviour
 	{
 		string s = string.Empty;
 
-		if(ch_no == CHARACTER.CH1) {
-			// The FACE value is used directly as the array index, so FACE.CH1 through CH7 must map
+		if(ch_no == CHARACTER.DETECTIVE) {
+			// The FACE value is used directly as the array index, so FACE.USUALLY through STANDUP must map
 			// to 0 through 6.
-			if(fc_no >= FACE.CH1 && fc_no <= FACE.CH7) s = this.chsprite1[(int)fc_no];
+			if(fc_no >= FACE.USUALLY && fc_no <= FACE.STANDUP) s = this.chsprite1[(int)fc_no];
 		}
 		else if(ch_no == CHARACTER.ASSISTANT) {
-			if(fc_no >= FACE.CH1 && fc_no <= FACE.CH7) s = this.chsprite2[(int)fc_no];
+			if(fc_no >= FACE.USUALLY && fc_no <= FACE.STANDUP) s = this.chsprite2[(int)fc_no];
 		}
 		else if(ch_no == CHARACTER.OTHER2) {
 			// OTHER shares the atlas but has no sprite here and falls through to an empty name.

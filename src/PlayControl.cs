@@ -1042,7 +1042,7 @@ public class PlayControl : MonoBehaviour {
 			}
 
 			// もし探す作業の進行に、探し物を照らすことが含まれていたら
-			if(data_control.story.search_mode >= SEARCH_MODE.ANAGRAM && data_control.story.search_mode <= SEARCH_MODE.ANAGRAMTEXTANDLIGHT){
+			if(data_control.story.search_mode >= SEARCH_MODE.SILHOUETTEANDLIGHT && data_control.story.search_mode <= SEARCH_MODE.ANAGRAMTEXTANDLIGHT){
 
 				// 照らす画像を表示させる
 				NGUITools.SetActive(SearchLight, true);

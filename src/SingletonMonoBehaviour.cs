@@ -27,7 +27,7 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour
     /// Derived classes that declare their own Awake must call base.Awake to keep the duplicate
     /// check.
     /// </summary>
-    protected void Awake ()
+    protected virtual void Awake ()
     {
         checkInstance();
     }
