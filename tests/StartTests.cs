@@ -1,0 +1,20 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void TheHostStartsPastTheLoadingScreenToTheTitle()
+	{
+		Play.Start();
+		Assert.Equal("Load", Application.loadedLevelName);
+		World.Wait(5);
+
+		Assert.Equal("Title", Application.loadedLevelName);
+		Assert.NotNull(World.Find("Top/StartButton").GetComponent<UIButton>());
+		Assert.Single(Engine.AllObjects.Where(go => go.GetComponent<GlobalDataControl>() != null));
+		Assert.Single(Engine.AllObjects.Where(go => go.GetComponent<PopUpControl>() != null));
+		Play.NoErrors();
+	}
+}
