@@ -13,8 +13,8 @@ public class StartTests
 
 		Assert.Equal("Title", Application.loadedLevelName);
 		Assert.NotNull(World.Find("Top/StartButton").GetComponent<UIButton>());
-		Assert.Single(Engine.AllObjects.Where(go => go.GetComponent<GlobalDataControl>() != null));
-		Assert.Single(Engine.AllObjects.Where(go => go.GetComponent<PopUpControl>() != null));
+		Assert.Single(Engine.AllObjects, go => go.GetComponent<GlobalDataControl>() != null);
+		Assert.Single(Engine.AllObjects, go => go.GetComponent<PopUpControl>() != null);
 		Play.NoErrors();
 	}
 }
