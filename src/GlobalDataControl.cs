@@ -866,8 +866,7 @@ public class GlobalDataControl : MonoBehaviour {
 		pref.SetCipherData( PLAYERDATA.PRESAVEMODEKEY,    ((int)pre_mode).ToString() );
 		pref.SetCipherData( PLAYERDATA.PRESAVEBGIDKEY,    ((int)pre_bg_id).ToString() );
 		pref.SetCipherData( PLAYERDATA.PRESAVEPLACEKEY,   pre_place                   );
-		// On disk the number is written only when it is above 1.
-		if(pre_no>1){
+		if(pre_no>=1){
 			pref.SetCipherData( PLAYERDATA.PRESAVESCNEKEY,    pre_no.ToString() );
 		}
 		pref.SaveData();
