@@ -6,7 +6,6 @@ using Xunit;
 
 public class DataTests
 {
-	static GlobalDataControl Global() { return GameObject.FindGameObjectWithTag("GlobalDataControl").GetComponent<GlobalDataControl>(); }
 
 	// Scene no's story in the mode, loaded as StoryScroll loads it when a story starts.
 	static GlobalDataControl.STORY_DATA Load(GlobalDataControl g, PLAY_MODE mode, int no)
@@ -53,7 +52,7 @@ public class DataTests
 	public void InitAndAStoryLoadIntoRoundsOfThePatternsItems()
 	{
 		Play.ToTitle();
-		GlobalDataControl g = Global();
+		GlobalDataControl g = Play.Data();
 		Assert.Equal(10, g.gameInit.story_all);
 		Assert.Equal(new[] { "A", "B", "C", "D", "E" }, g.gameInit.rankList);
 
@@ -69,7 +68,7 @@ public class DataTests
 	public void RankAFromSceneOneReachesEachModesHappyEndingThroughItsScenes()
 	{
 		Play.ToTitle();
-		GlobalDataControl g = Global();
+		GlobalDataControl g = Play.Data();
 		foreach ((PLAY_MODE mode, int scenes, int happy) in new[] { (PLAY_MODE.EASY, 8, 4), (PLAY_MODE.NORMAL, 9, 5), (PLAY_MODE.HARD, 10, 99) })
 		{
 			List<int> path = new List<int>();
@@ -96,7 +95,7 @@ public class DataTests
 	public void RoundsSplitByTheDrawnSearchModesCountsAndOnlyEnabledModesAreDrawn()
 	{
 		Play.ToTitle();
-		GlobalDataControl g = Global();
+		GlobalDataControl g = Play.Data();
 		GlobalDataControl.GAME_DEBUG d = g.gameDebug;
 		d.start = true;
 		d.silhouette = d.text = d.anagram = d.light = true;
@@ -122,7 +121,7 @@ public class DataTests
 	public void BackgroundsKeepTwoSlotsAndEachLoadsItsLayers()
 	{
 		Play.ToTitle();
-		GlobalDataControl g = Global();
+		GlobalDataControl g = Play.Data();
 		ImageControl img = g.GetComponent<ImageControl>();
 		int[] layers = { 2, 4, 4, 3, 4, 4, 4, 5, 3, 3 };
 		for (int bg = 0; bg < 10; bg++)

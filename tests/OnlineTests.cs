@@ -14,10 +14,10 @@ public class OnlineTests
 	public void ASceneClearAndAnEndingReportTheirAchievementsAndInitialiseResetsThem()
 	{
 		Play.ToTitle();
-		ProgressTests.ToSearch();
+		Play.ToSearch();
 		ProgressTests.ClearSearch();
 		Assert.True(Play.Printed("ReportProgress ach_scene01_easy 100"));
-		ProgressTests.PlayStory("Game1");
+		Play.PageOn("Game1");
 		ProgressTests.LoseSearch();
 		Assert.True(Play.Printed("ReportProgress ach_end01 100"));
 		Assert.False(Play.Printed("ReportProgress ach_scene02_easy"));
@@ -74,7 +74,7 @@ public class OnlineTests
 		Play.Tap("EasyButton", 4);
 		Assert.Equal("Game0", Application.loadedLevelName);
 		Assert.False(World.Find("AdGameFeat/Banner").activeInHierarchy);
-		Assert.False(ProgressTests.Data().getAdBannerActive());
+		Assert.False(Play.Data().getAdBannerActive());
 		Play.NoErrors();
 	}
 

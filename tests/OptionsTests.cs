@@ -31,14 +31,14 @@ public class OptionsTests
 		Assert.True(World.Find("Top/StartButton").activeInHierarchy);
 
 		Play.ToTitle(dir);
-		Assert.True(ProgressTests.Data().GetComponent<SoundManager>().volume.BGMMute);
+		Assert.True(Play.Data().GetComponent<SoundManager>().volume.BGMMute);
 		Play.Tap("OptionButton");
 		Assert.Equal("OFF", Play.Label("soundStatus"));
 		Play.Tap("initButton");
 		Assert.Equal("セーブデータを初期化しますか？", Play.Label("PopUpController/Message"));
-		Assert.Equal(4321, ProgressTests.Data().saveData.highpoint);
+		Assert.Equal(4321, Play.Data().saveData.highpoint);
 		Play.Tap("LeftButton");
-		Assert.Equal(0, ProgressTests.Data().saveData.highpoint);
+		Assert.Equal(0, Play.Data().saveData.highpoint);
 		Play.Tap("OptionButton");
 		Assert.Equal("0回", Play.Label("OptionController/point0"));
 		Assert.Equal("0点", Play.Label("OptionController/point3"));
@@ -49,7 +49,7 @@ public class OptionsTests
 	public void EachScreensMusicPlaysAfterItsFadeAndSoundOffStopsIt()
 	{
 		Play.ToTitle();
-		AudioSource bgm = ProgressTests.Data().GetComponent<AudioSource>();
+		AudioSource bgm = Play.Data().GetComponent<AudioSource>();
 		Assert.Equal("opening", bgm.clip.name);
 		Assert.True(bgm.isPlaying);
 		Play.Tap("StartButton");
@@ -58,7 +58,7 @@ public class OptionsTests
 		Assert.Equal("Game0", Application.loadedLevelName);
 		Assert.Equal("story1", bgm.clip.name);
 		Assert.True(bgm.isPlaying);
-		ProgressTests.PlayStory("Game1");
+		Play.PageOn("Game1");
 		Assert.Equal("game", bgm.clip.name);
 		Assert.True(bgm.isPlaying);
 
@@ -72,7 +72,7 @@ public class OptionsTests
 	public void SoundManagerHoldsTheTrackWhileMutedAndResumesItAndOneSwitchMutesAll()
 	{
 		Play.ToTitle();
-		SoundManager sound = ProgressTests.Data().GetComponent<SoundManager>();
+		SoundManager sound = Play.Data().GetComponent<SoundManager>();
 		AudioSource bgm = sound.GetComponent<AudioSource>();
 		sound.MuteBGM(true);
 		World.Wait(0.1f);
@@ -88,7 +88,7 @@ public class OptionsTests
 
 		PlayerPrefControl.SetBool(PLAYERDATA.BGM, false);   // the options' sound switch, read on start
 		Play.ToTitle(Application.persistentDataPath);
-		sound = ProgressTests.Data().GetComponent<SoundManager>();
+		sound = Play.Data().GetComponent<SoundManager>();
 		Assert.True(sound.volume.BGMMute && sound.volume.SEMute && sound.volume.VCMute);
 		Assert.Equal("opening", sound.GetComponent<AudioSource>().clip.name);
 		Assert.False(sound.GetComponent<AudioSource>().isPlaying);

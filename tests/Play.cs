@@ -31,6 +31,28 @@ static class Play
 		World.Wait(wait);
 	}
 
+	/// <summary>From the title: Start, New, the mode, then play on through the story pages to the search.</summary>
+	public static PlayControl ToSearch(string mode = "EasyButton")
+	{
+		Tap("StartButton");
+		Tap("NewButton");
+		Tap(mode, 2);
+		PageOn("Game1");
+		return Find<PlayControl>();
+	}
+
+	/// <summary>Taps play on the story pages until the scene is reached.</summary>
+	public static void PageOn(string scene)
+	{
+		for (int i = 0; i < 60 && Application.loadedLevelName != scene; i++) { World.Tap("playButton"); World.Wait(1); }
+		Assert.Equal(scene, Application.loadedLevelName);
+		World.Wait(1);
+	}
+
+	public static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
+
+	public static GlobalDataControl Data() { return Find<GlobalDataControl>(); }
+
 	public static T Get<T>(string path) where T : Component { return World.Find(path).GetComponent<T>(); }
 
 	public static string Label(string path) { return Get<UILabel>(path).text; }

@@ -6,24 +6,6 @@ using Xunit;
 
 public class ProgressTests
 {
-	internal static GlobalDataControl Data() { return GameObject.FindGameObjectWithTag("GlobalDataControl").GetComponent<GlobalDataControl>(); }
-
-	/// <summary>From the title: Start, New, Easy, and the story pages played on to the search.</summary>
-	internal static void ToSearch()
-	{
-		Play.Tap("StartButton");
-		Play.Tap("NewButton");
-		Play.Tap("EasyButton", 4);
-		PlayStory("Game1");
-	}
-
-	internal static void PlayStory(string next)
-	{
-		for (int i = 0; i < 60 && Application.loadedLevelName != next; i++) Play.Tap("playButton");
-		Assert.Equal(next, Application.loadedLevelName);
-		World.Wait(1);
-	}
-
 	/// <summary>Taps each item every round lists, as a player finds them, then Next on the stage result.</summary>
 	internal static void ClearSearch()
 	{
@@ -50,18 +32,18 @@ public class ProgressTests
 	public void AClearedSceneTheHighsAndTheContinueComeBackAfterARestart()
 	{
 		string dir = Play.ToTitle();
-		ToSearch();
+		Play.ToSearch();
 		ClearSearch();                 // scene 1 at rank A: on to scene 2
-		PlayStory("Game1");
+		Play.PageOn("Game1");
 		LoseSearch();                  // scene 2 lost: its rank E ends the story (ending 1)
-		PlayStory("Game2");
+		Play.PageOn("Game2");
 		Play.Tap("nextButton");        // the totals offer a continue
 		Play.Tap("LeftButton", 3);     // yes: scene 2 again
-		int point = Data().saveData.scene[0].point;
+		int point = Play.Data().saveData.scene[0].point;
 		Assert.True(point > 0);
 
 		Play.ToTitle(dir);
-		GlobalDataControl.STORY_SAVE s = Data().saveData;
+		GlobalDataControl.STORY_SAVE s = Play.Data().saveData;
 		Assert.True(s.scene[0].clear);
 		Assert.Equal(1, s.scene[0].rank);
 		Assert.Equal(point, s.scene[0].point);
@@ -79,7 +61,7 @@ public class ProgressTests
 	public void TheSaveFileReadsBackWhatWasWrittenAndRefusesAnotherLayout()
 	{
 		Play.ToTitle();
-		GlobalDataControl g = Data();
+		GlobalDataControl g = Play.Data();
 		g.saveData.scene[2] = new GlobalDataControl.SCENE { clear = true, rank = 2, point = 1500, combo = 4, combomax = 3, time = 61.5f, date = 1700000000 };
 		g.saveData.viewscene[12] = true;
 		g.saveData.highpoint = 9000;
@@ -107,7 +89,7 @@ public class ProgressTests
 	public void ClearDataLoadsPastEmptyAndCorruptEntriesAndARunResetKeepsTheHistory()
 	{
 		Play.ToTitle();
-		GlobalDataControl g = Data();
+		GlobalDataControl g = Play.Data();
 		PlayerPrefControl pref = new PlayerPrefControl();
 		pref.SetCipherData(PLAYERDATA.SCENEDATA01KEY, "1,2,800,3,4,61,1700000000");
 		pref.SetCipherData(PLAYERDATA.SCENEDATA01KEY + 1, "1,2,oops");

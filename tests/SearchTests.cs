@@ -5,30 +5,12 @@ using Xunit;
 
 public class SearchTests
 {
-	/// <summary>Title, New, the mode, then play through the story pages to the search.</summary>
-	public static PlayControl ToSearch(string mode = "EasyButton")
-	{
-		Play.ToTitle();
-		Play.Tap("StartButton"); Play.Tap("NewButton"); Play.Tap(mode, 2);
-		PageOn("Game1");
-		return Find<PlayControl>();
-	}
-
-	/// <summary>Taps play on the story pages until the scene is reached.</summary>
-	public static void PageOn(string scene)
-	{
-		for (int i = 0; i < 40 && Application.loadedLevelName != scene; i++) { World.Tap("playButton"); World.Wait(1); }
-		Assert.Equal(scene, Application.loadedLevelName);
-		World.Wait(1);
-	}
-
-	public static T Find<T>() where T : Object { return (T)Object.FindObjectOfType(typeof(T)); }
-
 	[Fact]
 	public void FindingEveryListedItemClearsTheStageAndNextGoesToTheNextStory()
 	{
-		PlayControl p = ToSearch();
-		GlobalDataControl d = Find<GlobalDataControl>();
+		Play.ToTitle();
+		PlayControl p = Play.ToSearch();
+		GlobalDataControl d = Play.Find<GlobalDataControl>();
 		Assert.Equal(SEARCH_MODE.SILHOUETTE, d.story.search_mode);
 		for (int round = 1; round <= 2; round++)
 		{
@@ -60,12 +42,12 @@ public class SearchTests
 	public void InAnagramModeTheListShowsShuffledNamesAndAFoundItemShowsItsName()
 	{
 		Play.ToTitle();
-		GlobalDataControl d = Find<GlobalDataControl>();
+		GlobalDataControl d = Play.Find<GlobalDataControl>();
 		Play.Tap("StartButton"); Play.Tap("NewButton");
 		(d.gameDebug.start, d.gameDebug.silhouette, d.gameDebug.anagram) = (true, false, true);
 		Play.Tap("EasyButton", 2);
-		PageOn("Game1");
-		PlayControl p = Find<PlayControl>();
+		Play.PageOn("Game1");
+		PlayControl p = Play.Find<PlayControl>();
 		Assert.Equal(SEARCH_MODE.ANAGRAMTEXT, d.story.search_mode);
 		Assert.False(World.Find("Shilhouette").activeInHierarchy);
 		string[] names = p.piece_srh_list.Select(id => d.gameInit.pieceName[id]).ToArray();
@@ -79,8 +61,9 @@ public class SearchTests
 	[Fact]
 	public void EverySecondMissCostsAHundredUntilTheStageIsLost()
 	{
-		PlayControl p = ToSearch();
-		GameControl g = Find<GameControl>();
+		Play.ToTitle();
+		PlayControl p = Play.ToSearch();
+		GameControl g = Play.Find<GameControl>();
 		Play.Tap("rnd" + p.piece_srh_list[0]);
 		Play.Tap("Layer0/BackGround");
 		Assert.Equal(100, g.totalScore);
@@ -100,7 +83,8 @@ public class SearchTests
 	[Fact]
 	public void TheStageEndsWhenTimeIsOver()
 	{
-		ToSearch();
+		Play.ToTitle();
+		Play.ToSearch();
 		World.Wait(175);
 		Assert.False(World.Find("TotalScore").activeInHierarchy);
 		World.Wait(5);
@@ -113,14 +97,15 @@ public class SearchTests
 	[Fact]
 	public void AHintCostsAHundredAndShinesOnAnItemLeftAndZoomRunsOutOfUses()
 	{
-		PlayControl p = ToSearch();
-		GameControl g = Find<GameControl>();
+		Play.ToTitle();
+		PlayControl p = Play.ToSearch();
+		GameControl g = Play.Find<GameControl>();
 		int[] list = p.piece_srh_list.ToArray();
 		foreach (int id in list.Take(3)) Play.Tap("rnd" + id);
 		int score = g.totalScore;
 		Play.Tap("hintButton");
 		Assert.Equal(score - 100, g.totalScore);
-		Vector3 shine = Find<Effect_05>().transform.position, left = World.Find("rnd" + list[3]).transform.position;
+		Vector3 shine = Play.Find<Effect_05>().transform.position, left = World.Find("rnd" + list[3]).transform.position;
 		Assert.Equal((left.x, left.y), (shine.x, shine.y));
 
 		Assert.True(World.Tap("zoomButton"));
@@ -140,8 +125,9 @@ public class SearchTests
 	[Fact]
 	public void TapsWithinThreeSecondsChainCombosAndOnlyACountedMissBreaksTheChain()
 	{
-		PlayControl p = ToSearch();
-		GameControl g = Find<GameControl>();
+		Play.ToTitle();
+		PlayControl p = Play.ToSearch();
+		GameControl g = Play.Find<GameControl>();
 		int[] list = p.piece_srh_list.ToArray();
 		Play.Tap("rnd" + list[0], 4);
 		Play.Tap("rnd" + list[1]);
@@ -174,9 +160,10 @@ public class SearchTests
 	[Fact]
 	public void ScoreAndComboLabelsCountInShrinkingSteps()
 	{
-		ToSearch();
-		ScoreControl s = Find<ScoreControl>();
-		ComboControl c = Find<ComboControl>();
+		Play.ToTitle();
+		Play.ToSearch();
+		ScoreControl s = Play.Find<ScoreControl>();
+		ComboControl c = Play.Find<ComboControl>();
 		s.setNum(1250);
 		int[] up = { 0, 600, 900, 1020, 1140, 1200, 1230, 1242, 1243, 1244, 1245, 1246, 1247, 1248, 1249, 1250 };
 		Assert.Equal(up.Select(n => n.ToString("00000")), Steps(s.isActive, "ScoreLabel"));
@@ -194,9 +181,10 @@ public class SearchTests
 	[Fact]
 	public void TheTimerIsCappedAtAnHourAndAZoomCountOf99IsUnlimited()
 	{
-		ToSearch();
-		TimeControl t = Find<TimeControl>();
-		ZoomControl z = Find<ZoomControl>();
+		Play.ToTitle();
+		Play.ToSearch();
+		TimeControl t = Play.Find<TimeControl>();
+		ZoomControl z = Play.Find<ZoomControl>();
 		z.ZoomInit(30, 99);
 		Assert.Equal("無制限", Play.Label("zoom/TimeLabel"));
 		for (int i = 0; i < 5; i++) z.ZoomUp();
@@ -223,7 +211,7 @@ public class SearchTests
 	public void RanksFollowTheTimeBonusAndThresholdsLoweredBySearchMode()
 	{
 		Play.ToTitle();
-		GlobalDataControl d = Find<GlobalDataControl>();
+		GlobalDataControl d = Play.Find<GlobalDataControl>();
 		d.story.story_now = 1;
 		d.setRankTime(180, 15, 8);
 		Assert.Equal(new[] { 2000, 1334, 666, 0 }, new[] { 11f, 44f, 46f, 136f }.Select(d.getRankTimePoint));

@@ -45,7 +45,7 @@ public class StoryTests
 		Assert.Equal(m.page_max, m.page_now);
 		Assert.False(m.is_next);
 		Play.Tap("playButton", 2);                     // the opening's end: the first scene's story
-		Assert.Equal(STORY_STATUS.START, Pages.Data().story.status);
+		Assert.Equal(STORY_STATUS.START, Play.Data().story.status);
 		Assert.Equal(1, Play.Get<MessageControl>("StoryScroll").page_now);
 
 		Pages.PlayOn();
@@ -58,7 +58,7 @@ public class StoryTests
 	public void AStorySeenBeforeMayBePagedToTheEnd()
 	{
 		Play.ToTitle();
-		Pages.Data().saveData.viewscene[0] = true;     // the opening's view slot
+		Play.Data().saveData.viewscene[0] = true;     // the opening's view slot
 		Pages.NewEasy();
 		MessageControl m = Play.Get<MessageControl>("StoryScroll");
 		Pages.Buttons(first: false, next: true);
@@ -76,11 +76,6 @@ public class StoryTests
 /// <summary>Story helpers for the title and story tests.</summary>
 static class Pages
 {
-	public static GlobalDataControl Data()
-	{
-		return GameObject.FindGameObjectWithTag("GlobalDataControl").GetComponent<GlobalDataControl>();
-	}
-
 	/// <summary>From the title: Start, New, Easy, to the opening's first page typing.</summary>
 	public static void NewEasy()
 	{

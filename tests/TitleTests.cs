@@ -14,16 +14,16 @@ public class TitleTests
 		Assert.False(Play.Get<UIButton>("ContinueButton").isEnabled);
 		Assert.False(World.Find("PlaySelect/PreView").activeSelf);
 		Pages.NewEasy();
-		Assert.Equal(STORY_STATUS.OPENING, Pages.Data().story.status);
+		Assert.Equal(STORY_STATUS.OPENING, Play.Data().story.status);
 		Pages.PlayOn();
 		World.Wait(2);
-		Assert.Equal(STORY_STATUS.START, Pages.Data().story.status);
+		Assert.Equal(STORY_STATUS.START, Play.Data().story.status);
 		Play.NoErrors();
 
 		Play.ToTitle(dir);
-		Assert.Equal(PLAY_MODE.EASY, Pages.Data().saveData.mode);
-		Assert.Equal(99, Pages.Data().saveData.life);
-		Assert.Equal(1, Pages.Data().saveData.pre_no);
+		Assert.Equal(PLAY_MODE.EASY, Play.Data().saveData.mode);
+		Assert.Equal(99, Play.Data().saveData.life);
+		Assert.Equal(1, Play.Data().saveData.pre_no);
 		Play.Tap("StartButton");
 		Assert.Equal("Easy", Play.Label("PreView/Mode"));
 		Assert.Equal("Thornwick Manor Hall", Play.Label("PreView/Title"));
@@ -31,7 +31,7 @@ public class TitleTests
 		Assert.Equal("「Thornwick Manor Hall(Easy)」\nからプレイします", Play.Label("Level/Message"));
 		World.Wait(3);
 		Assert.Equal("Game0", Application.loadedLevelName);
-		Assert.Equal(PLAY_MODE.EASY, Pages.Data().saveData.mode);
+		Assert.Equal(PLAY_MODE.EASY, Play.Data().saveData.mode);
 		Play.NoErrors();
 	}
 
@@ -46,7 +46,7 @@ public class TitleTests
 		Assert.True(Play.Printed("AndroidMessage Fail"));
 		Assert.False(World.Find("Special").activeSelf);
 		Assert.False(World.Find("Purchase").activeSelf);
-		Assert.False(Pages.Data().IsPurchasedSpecial);
+		Assert.False(Play.Data().IsPurchasedSpecial);
 
 		Play.Start();
 		AndroidInAppPurchaseManager.instance.AddPurchase(SKU);
@@ -56,7 +56,7 @@ public class TitleTests
 		Assert.True(World.Find("Special").activeSelf);
 		Play.Tap("Special/BtnHard");
 		Play.Tap("HardMode/Scene05", 2);
-		GlobalDataControl data = Pages.Data();
+		GlobalDataControl data = Play.Data();
 		Assert.Equal("Game0", Application.loadedLevelName);
 		Assert.Equal(5, data.story.story_now);
 		Assert.Equal(PLAY_MODE.HARD, data.saveData.mode);
@@ -85,7 +85,7 @@ public class TitleTests
 		World.Set("Zoom/Count", "2");
 		World.Set("Zoom/Time", "10");
 		Play.Tap("Parameter/Button", 2);
-		GlobalDataControl data = Pages.Data();
+		GlobalDataControl data = Play.Data();
 		Assert.Equal("Game0", Application.loadedLevelName);
 		Assert.Equal(STORY_STATUS.START, data.story.status);
 		Assert.Equal(3, data.story.story_now);
@@ -101,7 +101,7 @@ public class TitleTests
 	public void PopUpButtonsRunTheirCallbacksAndClose()
 	{
 		Play.ToTitle();
-		PopUpControl popup = Pages.Data().popup_control;
+		PopUpControl popup = Play.Data().popup_control;
 		int[] runs = new int[3];
 		popup.SetLeftCallback(() => runs[0]++);
 		popup.SetCenterCallback(() => runs[1]++);
@@ -132,7 +132,7 @@ public class TitleTests
 	public void AFadeRunsItsCallbackAtBlackBlocksTriggersAndALaterFadeTakesOver()
 	{
 		Play.ToTitle();
-		GlobalDataControl data = Pages.Data();
+		GlobalDataControl data = Play.Data();
 		FadeManager fade = SingletonMonoBehaviour<FadeManager>.Instance;
 		UISprite filter = World.Find("FadeController/Filter").GetComponent<UISprite>();
 		float black = -1;

@@ -7,12 +7,13 @@ public class TotalsTests
 	/// <summary>Loses stage 1 in the mode by misses, then plays through the bad ending to the totals.</summary>
 	static GlobalDataControl LoseToTotals(string mode)
 	{
-		SearchTests.ToSearch(mode);
+		Play.ToTitle();
+		Play.ToSearch(mode);
 		for (int i = 0; i < 4; i++) Play.Tap("Layer0/BackGround");
 		Assert.Equal("Stage1 Game Over!", Play.Label("Text/Clear"));
 		Play.Tap("nextButton", 2);
-		SearchTests.PageOn("Game2");
-		return SearchTests.Find<GlobalDataControl>();
+		Play.PageOn("Game2");
+		return Play.Find<GlobalDataControl>();
 	}
 
 	[Fact]
@@ -29,7 +30,7 @@ public class TotalsTests
 		Play.Tap("LeftButton", 2);
 		Assert.Equal("Game0", Application.loadedLevelName);
 		Assert.Equal((1, 2, STORY_STATUS.START), (d.story.story_now, d.saveData.life, d.story.status));
-		SearchTests.PageOn("Game1");
+		Play.PageOn("Game1");
 		Play.NoErrors();
 	}
 
@@ -50,7 +51,7 @@ public class TotalsTests
 	public void ContinuesAreOfferedOnlyForALostRunWithLivesAndASceneToReplay()
 	{
 		Play.ToTitle();
-		GlobalDataControl d = SearchTests.Find<GlobalDataControl>();
+		GlobalDataControl d = Play.Find<GlobalDataControl>();
 		Assert.True(d.checkHappyEnding(PLAY_MODE.EASY, 4) && d.checkHappyEnding(PLAY_MODE.NORMAL, 5) && d.checkHappyEnding(PLAY_MODE.HARD, 99));
 		Assert.False(d.checkHappyEnding(PLAY_MODE.EASY, 5) || d.checkHappyEnding(PLAY_MODE.HARD, 4));
 
@@ -72,7 +73,7 @@ public class TotalsTests
 	public void TotalsSumTheClearedScenesAndRankByHowManyWereCleared()
 	{
 		Play.ToTitle();
-		GlobalDataControl d = SearchTests.Find<GlobalDataControl>();
+		GlobalDataControl d = Play.Find<GlobalDataControl>();
 		RankManager r = d.GetComponent<RankManager>();
 		d.saveData.mode = PLAY_MODE.EASY;
 		d.saveData.bonuspoint = 5;
