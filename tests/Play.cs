@@ -44,7 +44,7 @@ static class Play
 	/// <summary>Taps play on the story pages until the scene is reached.</summary>
 	public static void PageOn(string scene)
 	{
-		for (int i = 0; i < 60 && Application.loadedLevelName != scene; i++) { World.Tap("playButton"); World.Wait(1); }
+		for (int i = 0; i < 60 && Application.loadedLevelName != scene; i++) Tap("playButton");
 		Assert.Equal(scene, Application.loadedLevelName);
 		World.Wait(1);
 	}
