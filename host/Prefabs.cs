@@ -26,7 +26,7 @@ public static class Prefabs
 			g.fadeCtrl_prefab = FadeController();
 			g.OpCtrl_prefab = OptionController();
 			g.GameFeat_prefab = AdGameFeat();
-			g.debug_mode = g.debug_log = World.debug;
+			g.debug_mode = g.debug_log = g.debug_purchace = World.debug;
 			go.AddComponent<RankManager>();
 			SoundManager s = go.AddComponent<SoundManager>();
 			s.BGM = Clips<SOUND_BGM>(60f);
@@ -179,6 +179,11 @@ public static class Prefabs
 
 	public static GameObject Effect05()
 	{
-		return P(ref effect05, "Effect_05", () => Make("Effect_05", null, typeof(Effect_05)));
+		return P(ref effect05, "Effect_05", () =>
+		{
+			GameObject go = Make("Effect_05", null, typeof(UISprite), typeof(Effect_05));
+			go.GetComponent<UISprite>().spriteName = "shine";
+			return go;
+		});
 	}
 }

@@ -201,7 +201,8 @@ public static class Scenes
 
 		GameObject filterNG = Make("filterNG", panel, typeof(UISprite), typeof(TweenColor));
 		Stopped<TweenColor>(filterNG, 0.3f);
-		GameObject searchLight = Inactive(Make("SearchLight", panel));
+		GameObject searchLight = Inactive(Make("SearchLight", panel, typeof(UISprite)));
+		searchLight.GetComponent<UISprite>().spriteName = "light";
 		GameObject otherObj = Inactive(Make("otherObj", panel, typeof(UISprite), typeof(TweenColor), typeof(TweenRotation), typeof(TweenScale)));
 		Stopped<TweenColor>(otherObj, 1f); Stopped<TweenRotation>(otherObj, 1f); Stopped<TweenScale>(otherObj, 1f);
 

@@ -9,7 +9,7 @@ public static class World
 {
 	static bool registered;
 
-	/// <summary>Debug mode: the GlobalDataController prefab's debug_mode and debug_log ticks.</summary>
+	/// <summary>Debug mode: the GlobalDataController prefab's debug_mode, debug_log and debug_purchace ticks.</summary>
 	public static bool debug;
 
 	/// <summary>Starts afresh on dataDir: resets the engine, applies the settings and loads scene Load.</summary>
@@ -61,7 +61,8 @@ public static class World
 		return false;
 	}
 
-	/// <summary>The scene's name, its active labels (path and text), active enabled buttons and, in Game1, the placed items.</summary>
+	/// <summary>The scene's name, its active labels (path and text) and sprites (path, sprite name and screen position),
+	/// active enabled buttons and, in Game1, the placed items with their screen positions.</summary>
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder("scene " + Application.loadedLevelName + "\n");
@@ -70,7 +71,9 @@ public static class World
 		{
 			UILabel l = go.GetComponent<UILabel>();
 			if (l != null) sb.Append("  " + PathOf(go) + " = " + (l.text ?? "").Replace("\n", "\\n") + "\n");
-			if (go.GetComponent<PieceControl>() != null) { pieces.Add(go.name); continue; }
+			UISprite sp = go.GetComponent<UISprite>();
+			if (sp != null && !string.IsNullOrEmpty(sp.spriteName)) sb.Append("  " + PathOf(go) + " = sprite " + sp.spriteName + " " + Pixels(go) + "\n");
+			if (go.GetComponent<PieceControl>() != null) { pieces.Add(go.name + " " + Pixels(go)); continue; }
 			UIButton b = go.GetComponent<UIButton>();
 			if (b != null && b.enabled && b.isEnabled) buttons.Add(go.name);
 		}
@@ -104,6 +107,12 @@ public static class World
 	}
 
 	static IEnumerable<GameObject> Matches(string name) { return All(name).Where(go => go.activeInHierarchy); }
+
+	static string Pixels(GameObject go)
+	{
+		Vector3 p = ScreenPoint(go.transform.position);
+		return "(" + Mathf.RoundToInt(p.x) + ", " + Mathf.RoundToInt(p.y) + ")";
+	}
 
 	// Screen pixels of a world point: the inverse of Camera.ScreenToWorldPoint on the UI-root camera.
 	static Vector3 ScreenPoint(Vector3 world)

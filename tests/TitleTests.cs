@@ -4,8 +4,8 @@ using Xunit;
 /// <summary>The title: new game, continue, purchase, debug start; the shared pop-up and fade.</summary>
 public class TitleTests
 {
-	// TitleSceneControl's product id while GlobalDataControl.debug_purchace is on (its default).
-	const string SKU = "android.test.purchased";
+	// TitleSceneControl's product id (debug_purchace is off without debug mode).
+	const string SKU = "com.example.treasurehunt2.sp300";
 
 	[Fact]
 	public void NewEasyPlaysTheOpeningAndContinueResumesTheStoryAfterARestart()

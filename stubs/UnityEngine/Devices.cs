@@ -7,7 +7,7 @@ namespace UnityEngine
         public float length { get; }
     }
 
-    // Plays (silently) until the clip's length has passed, unless looping.
+    // Plays (silently, printing each Play and Stop with the clip's name) until the clip's length has passed, unless looping.
     public class AudioSource : Behaviour
     {
         bool playing;
@@ -17,8 +17,9 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public bool isPlaying { get { return playing && clip != null && (loop || Engine.time - started < clip.length); } }
-        public void Play() { playing = true; started = Engine.time; }
-        public void Stop() { playing = false; }
+        public void Play() { Engine.Print("AudioSource.Play" + ClipName()); playing = true; started = Engine.time; }
+        public void Stop() { Engine.Print("AudioSource.Stop" + ClipName()); playing = false; }
+        string ClipName() { return clip != null ? " " + clip.name : ""; }
     }
 
     public class SpriteRenderer : Component
