@@ -300,9 +300,9 @@ public class OptionControl : SingletonMonoBehaviour<OptionControl> {
             NGUITools.SetActive(this.gameCLabel, true);
             NGUITools.SetActive(this.gameCButton, true);
 
-            // The NONE status disables the button and shows a connecting label until a status
-            // arrives.
-            if (GameCenterControl.Instance.IsStatus == GameCenterControl.STATUS.NONE)
+            // The CONNECT status (a sign-in under way) disables the button and shows a connecting
+            // label until a status arrives.
+            if (GameCenterControl.Instance.IsStatus == GameCenterControl.STATUS.CONNECT)
             {
                 this.gameCButton.GetComponent<UIButton>().isEnabled = false;
                 this.gameCButton.transform.FindChild("Label").GetComponent<UILabel>().text = "Connect...";

@@ -51,6 +51,7 @@ public class PlayerPrefControl
 						data = data.Trim (new char[] {'\\', '\t', '\r', '\n', '\b', '\0'});
 
 				} catch {
+						data = null;
 				}
 
 				// Any failure in reading or decrypting yields an empty string, not defaultValue,

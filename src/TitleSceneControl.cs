@@ -363,6 +363,10 @@ public class TitleSceneControl : MonoBehaviour {
         }
     }
 
+    void OnDestroy () {
+        Singleton<AndroidInAppPurchaseManager>.instance.removeEventListener("google_on_product_purchased",new DataEventHandlerFunction(OnProductPurchased));
+    }
+
     private void InappPurchaceLoad () {
         if (data_control.debug_purchace) {
             productid = productid_test;
@@ -460,6 +464,7 @@ public class TitleSceneControl : MonoBehaviour {
             SetBtnCallBack(tfTarget.gameObject, () => {
                 GameObject _obj = UIButton.current.gameObject;
                 seceneNo = int.Parse(_obj.name.Replace("Scene", string.Empty));
+                endNo = 0;
                 tfParameter.FindChild("Scene").GetComponent<UILabel>().text = "Scene" + seceneNo.ToString("00");
                 NGUITools.SetActive(tfParameter.gameObject, true);
             }, SOUND_SE.SELECT);

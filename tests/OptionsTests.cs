@@ -94,4 +94,22 @@ public class OptionsTests
 		Assert.False(sound.GetComponent<AudioSource>().isPlaying);
 		Play.NoErrors();
 	}
+
+	[Fact]
+	public void WithNoSignInUnderWayTheSignInButtonIsOnAndSignsInOnceOnline()
+	{
+		Play.ToTitle(offline: true);
+		Play.Tap("OptionButton");
+		Assert.Equal("Login", Play.Label("gameCButton/Label"));
+		Play.Tap("gameCButton");
+		Assert.Equal("ネットワークに接続されていません", Play.Label("PopUpController/Message"));
+		Play.Tap("CenterButton");
+
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+		Play.Tap("gameCButton");
+		Assert.True(Play.Printed("Social.Authenticate true"));
+		Assert.True(World.Find("achvButton").activeSelf);
+		Assert.False(World.Find("gameCButton").activeSelf);
+		Play.NoErrors();
+	}
 }

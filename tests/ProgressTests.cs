@@ -137,4 +137,21 @@ public class ProgressTests
 		Assert.False(PlayerPrefControl.GetBool(PLAYERDATA.BGM));
 		Assert.Equal("", pref.GetCipherData(PLAYERDATA.BGM));   // the plain and the ciphered keys are apart
 	}
+
+	[Fact]
+	public void AGarbledSaveReadsAsEmptySoTheTitleOffersNoContinue()
+	{
+		string dir = Play.ToTitle();
+		Pages.NewEasy();
+		string file = Path.Combine(dir, "PlayerPrefs.json");
+		System.Text.Json.Nodes.JsonObject prefs = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file)).AsObject();
+		foreach (string key in prefs.Select(p => p.Key).ToList()) if (prefs[key].GetValueKind() == System.Text.Json.JsonValueKind.String) prefs[key] = "AAAA";
+		File.WriteAllText(file, prefs.ToJsonString());
+
+		Play.ToTitle(dir);
+		Play.Tap("StartButton");
+		Assert.False(Play.Get<UIButton>("ContinueButton").isEnabled);
+		Assert.Equal(0, new PlayerPrefControl().GetCipherDataToInt(PLAYERDATA.PLAYINGLIFEKEY, 0));
+		Play.NoErrors();
+	}
 }

@@ -158,4 +158,36 @@ public class TitleTests
 		Assert.True(World.Find("Level").activeSelf);
 		Play.NoErrors();
 	}
+
+	[Fact]
+	public void ASceneChosenAfterAnEndingStartsTheScene()
+	{
+		Play.ToTitle(debug: true);
+		Play.Tap("StartButton");
+		Play.Tap("BtnDebug");
+		Play.Tap("Debug/End04");
+		Play.Tap("Debug/Scene03");
+		World.Set("Game/Text", "true");
+		Play.Tap("Parameter/Button", 2);
+		Assert.Equal(3, Play.Data().story.story_now);
+		Assert.Equal(0, Play.Data().story.ending);
+		Assert.Equal(STORY_STATUS.START, Play.Data().story.status);
+		Play.NoErrors();
+	}
+
+	[Fact]
+	public void APurchaseIsAnsweredOnceAfterAStoryAndBackToTheTitle()
+	{
+		Play.ToTitle();
+		Pages.NewEasy();
+		Play.Tap("menuButton");
+		Play.Tap("homeButton");
+		Play.Tap("LeftButton", 3);
+		Assert.Equal("Title", Application.loadedLevelName);
+		Play.Tap("StartButton");
+		Play.Tap("BtnSpecial");
+		Play.Tap("Purchase/BtnBuy");
+		Assert.Single(Engine.Output, l => l.Contains("AndroidMessage Fail"));
+		Play.NoErrors();
+	}
 }
