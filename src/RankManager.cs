@@ -81,7 +81,7 @@ public class RankManager : MonoBehaviour {
 				} else if (res <= Level2) {
 						// Between 25% and 75% the remaining half falls toward zero; beyond 75%
 						// there is no time bonus.
-						return (int)((point / 2.0F) - (point / 2.0F) * Mathf.Floor ((time - Mathf.Floor ((base_rank.time / base_rank.delimiter) * (Level1 / 100.0F)) - 1) / base_rank.delimiter) / (Mathf.Floor ((base_rank.time / base_rank.delimiter) * (Level2 / 100.0F)) - Mathf.Floor ((base_rank.time / base_rank.delimiter) * (Level1 / 100.0F)))) ;
+						return (int)((point / 2.0F) - (point / 2.0F) * Mathf.Floor ((time - Mathf.Floor ((base_rank.time / base_rank.delimiter) * (Level1 / 100.0F)) * base_rank.delimiter - 1) / base_rank.delimiter) / (Mathf.Floor ((base_rank.time / base_rank.delimiter) * (Level2 / 100.0F)) - Mathf.Floor ((base_rank.time / base_rank.delimiter) * (Level1 / 100.0F)))) ;
 				} else {
 						return 0;
 				}

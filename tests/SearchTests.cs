@@ -214,7 +214,7 @@ public class SearchTests
 		GlobalDataControl d = Play.Find<GlobalDataControl>();
 		d.story.story_now = 1;
 		d.setRankTime(180, 15, 8);
-		Assert.Equal(new[] { 2000, 1334, 666, 0 }, new[] { 11f, 44f, 46f, 136f }.Select(d.getRankTimePoint));
+		Assert.Equal(new[] { 2000, 1334, 1000, 166, 0 }, new[] { 11f, 44f, 46f, 134f, 136f }.Select(d.getRankTimePoint));
 
 		string Ranks(SEARCH_MODE m)
 		{
