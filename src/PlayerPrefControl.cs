@@ -54,10 +54,10 @@ public class PlayerPrefControl
 						data = null;
 				}
 
-				// Any failure in reading or decrypting yields an empty string, not defaultValue,
-				// which is only returned for NONE.
-				if (data == null) {
-						data = string.Empty;
+				// A key never stored, an empty value or any failure in reading or decrypting
+				// yields defaultValue.
+				if (string.IsNullOrEmpty (data)) {
+						data = defaultValue;
 				}
 
 				return data;
@@ -68,7 +68,7 @@ public class PlayerPrefControl
 		{
 				int value = defaultValue;
 				try {
-						// An empty or unparsable string makes int.Parse throw, and the catch
+						// An unparsable string makes int.Parse throw, and the catch
 						// leaves defaultValue in place.
 						value = int.Parse (GetCipherData (type, defaultValue.ToString ()));
 
@@ -196,8 +196,8 @@ public class PlayerPrefControl
 				} catch {
 				}
 
-				if (data == null) {
-						data = string.Empty;
+				if (string.IsNullOrEmpty (data)) {
+						data = defaultValue;
 				}
 
 				return data;
