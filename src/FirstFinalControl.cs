@@ -81,12 +81,12 @@ public class FirstFinalControl : MonoBehaviour {
 		shareComment += work;
 		shareComment += "、Score:";
 		//合計スコア
-		work = string.Format("{00000}",rank_control.getTotalPoint());
+		work = string.Format("{0:00000}",rank_control.getTotalPoint());
 		Score.FindChild("Score").GetComponent<UILabel>().text = work;
 		shareComment += work;
 		shareComment += "、Combo:";
 		//最大連続正解
-		work = string.Format(" x {000}",rank_control.getTotalCombo());
+		work = string.Format(" x {0:000}",rank_control.getTotalCombo());
 		Score.FindChild("Combo").GetComponent<UILabel>().text = work;
 		shareComment += work;
 		//評価コメント

@@ -290,12 +290,12 @@ public class GameControl : MonoBehaviour {
 			totalScore += data_control.getRankTimePoint(this.totalTime);
 		}
 		shareComment += "、Score:";
-		work = string.Format("{00000}",totalScore);
+		work = string.Format("{0:00000}",totalScore);
 		Score.FindChild("Score").GetComponent<UILabel>().text = work;
 		shareComment += work;
 		shareComment += "、Combo:";
 		//最大連続正解
-		work = string.Format(" × {000}",totalCombo);
+		work = string.Format(" × {0:000}",totalCombo);
 		Score.FindChild("Combo").GetComponent<UILabel>().text = work;
 		shareComment += work;
 		//評価コメント

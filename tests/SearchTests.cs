@@ -27,8 +27,8 @@ public class SearchTests
 		Assert.Equal("Stage1 Clear!", Play.Label("Text/Clear"));
 		Assert.Equal("A", Play.Label("Text/Rank"));
 		Assert.Equal("00:09", Play.Label("Text/Time"));
-		Assert.Equal("3300", Play.Label("Text/Score"));
-		Assert.Equal(" × 7", Play.Label("Text/Combo"));
+		Assert.Equal("03300", Play.Label("Text/Score"));
+		Assert.Equal(" × 007", Play.Label("Text/Combo"));
 		Assert.Equal("すべて見つけた", Play.Label("Text/Message"));
 		Assert.Equal(3, Enumerable.Range(0, 6).Count(i => World.Find("Items/Item" + i).activeInHierarchy));
 		Play.Tap("nextButton", 2);
@@ -75,7 +75,7 @@ public class SearchTests
 		Play.Tap("Layer0/BackGround");
 		Assert.Equal("Stage1 Game Over!", Play.Label("Text/Clear"));
 		Assert.Equal("E", Play.Label("Text/Rank"));
-		Assert.Equal("0", Play.Label("Text/Score"));
+		Assert.Equal("00000", Play.Label("Text/Score"));
 		Assert.Equal("ほとんど見落とした", Play.Label("Text/Message"));
 		Play.NoErrors();
 	}
