@@ -235,14 +235,12 @@ public class DataLoadManager : MonoBehaviour
         game.sceneAchieveId = new string[game.story_all][];
         for (int i = 0; i < temp.Count; ++i)
         {
-            // The row allocated here is at position i, while the ids below go into row no. Each
-            // entry's scene number must therefore match its position in the list.
-            game.sceneAchieveId[i] = new string[playModeMax];
             string[] strs = explode<string>(ConvTo<string>(temp[i]));
             int no = int.Parse(strs[0]) - 1;
             // Scene numbers above story_all are skipped. Only the upper bound is checked.
             if (no < game.story_all)
             {
+                game.sceneAchieveId[no] = new string[playModeMax];
                 game.sceneAchieveId[no][0] = strs[1];
                 game.sceneAchieveId[no][1] = strs[2];
                 game.sceneAchieveId[no][2] = strs[3];
@@ -281,8 +279,8 @@ public class DataLoadManager : MonoBehaviour
 
         dict.Clear();
         dict = null;
-        txt = null;
 		Resources.UnloadAsset(txt);
+        txt = null;
     }
     /// <summary>
     /// ストーリーパラメータ読込
@@ -745,8 +743,8 @@ public class DataLoadManager : MonoBehaviour
 
         dict.Clear();
         dict = null;
-        txt = null;
 		Resources.UnloadAsset(txt);
+        txt = null;
 
         //背景画像読込
         LoadBGImage(story.bg_id);
@@ -809,8 +807,8 @@ public class DataLoadManager : MonoBehaviour
 
         dict.Clear();
         dict = null;
-        txt = null;
 		Resources.UnloadAsset(txt);
+        txt = null;
 
         LoadBGImage(story.bg_id);
     }
@@ -890,8 +888,8 @@ public class DataLoadManager : MonoBehaviour
         }
         dict.Clear();
         dict = null;
-        txt = null;
 		Resources.UnloadAsset(txt);
+        txt = null;
 
         LoadBGImage(story.bg_id);
     }

@@ -18,11 +18,11 @@ public class Effect_02 : MonoBehaviour {
 
 	/// <summary>
 	/// A negative alpha argument keeps the alpha already stored in col_start or col_end instead of
-	/// the passed colour's alpha.
+	/// the passed colour's alpha; any other value is the alpha used.
 	/// </summary>
 	public void setColor(Color min, Color max, float alpha_min = -1, float alpha_max = -1) {
-		if(alpha_min < 0) { min.a = col_start.a; }
-		if(alpha_max < 0) { max.a = col_end.a; }
+		if(alpha_min < 0) { min.a = col_start.a; } else { min.a = alpha_min; }
+		if(alpha_max < 0) { max.a = col_end.a; } else { max.a = alpha_max; }
 
 		col_start = min;
 		col_end = max;

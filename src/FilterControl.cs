@@ -46,10 +46,8 @@ public class FilterControl : MonoBehaviour {
 					changeColor(Color.Lerp(col_max, col_min, step_timer/ col_chg_interval));
 				}
 				else{
-					// This lerp divides by (col_interval - col_chg_interval) without offsetting
-					// step_timer, so it does not start from 0 at the switch point; with 1.0 and
-					// 0.2 it starts at 0.25.
-					changeColor(Color.Lerp(col_min, col_max, step_timer/ (col_interval - col_chg_interval)));
+					// Back from col_min at the switch point to col_max at col_interval.
+					changeColor(Color.Lerp(col_min, col_max, (step_timer - col_chg_interval)/ (col_interval - col_chg_interval)));
 				}
 			}
 			break;

@@ -326,7 +326,10 @@ public class GameFeatObserver : MonoBehaviour {
 			// A failed image download keeps GameFeat mode.
 			if(adbannerurl.error != null ){
 				yield break;
-			}else if(adbannerurl.texture == null){
+			}
+			// Each read of texture makes a new texture, so it is read once.
+			Texture2D bannerTexture = adbannerurl.texture;
+			if(bannerTexture == null){
 				yield break;
 			}
 			
@@ -334,7 +337,7 @@ public class GameFeatObserver : MonoBehaviour {
 			invisibleIconAd();
 			NGUITools.SetActive(appliButton, false);
 			try{
-				myBanner.GetComponent<UITexture>().mainTexture = adbannerurl.texture;
+				myBanner.GetComponent<UITexture>().mainTexture = bannerTexture;
 				MyAdurl = parcedata[2];
 				SetBtnCallBack(myBanner, () => {
 					// The link is checked again at tap time, and only while the banner mode is

@@ -1150,9 +1150,10 @@ public class GlobalDataControl : MonoBehaviour {
 	//ロード
 	public object loadFromBinaryFile(SAVE_DATA fileno){
 		object obj;
+		System.IO.FileStream fileStream = null;
 		try{
 			//指定された場所のファイルを開く
-			System.IO.FileStream fileStream = new System.IO.FileStream(
+			fileStream = new System.IO.FileStream(
 				getFilePath(fileno),
 				System.IO.FileMode.Open,
 				System.IO.FileAccess.Read
@@ -1170,6 +1171,7 @@ public class GlobalDataControl : MonoBehaviour {
 		}catch{
 			// Any failure, including a missing file or a rejected type, gives null, so callers
 			// must check for null before createLoadData.
+			if(fileStream != null){ fileStream.Close(); }
 			return null;
 		}
 		return obj;
@@ -1178,9 +1180,10 @@ public class GlobalDataControl : MonoBehaviour {
 
 	//セーブ
 	public bool saveToBinaryFile(object obj,SAVE_DATA fileno){
+		System.IO.FileStream fileStream = null;
 		try{
 			//指定された場所にファイルを作る
-			System.IO.FileStream fileStream = new System.IO.FileStream(
+			fileStream = new System.IO.FileStream(
 				getFilePath(fileno),
 				System.IO.FileMode.Create,
 				System.IO.FileAccess.Write
@@ -1195,6 +1198,7 @@ public class GlobalDataControl : MonoBehaviour {
 		}catch{
 			// Any I/O or serialization error gives false. FileMode.Create has already cut the old
 			// file short by then.
+			if(fileStream != null){ fileStream.Close(); }
 			return false;
 		}
 		return true;

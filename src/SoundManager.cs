@@ -88,7 +88,7 @@ public class SoundManager : MonoBehaviour {
         {
             if (volume.BGMMute)
             {
-                StopBGM();
+                BGMsource.Stop();
             }else
             {
                 PlayBGM(playingId, true);
@@ -150,6 +150,7 @@ public class SoundManager : MonoBehaviour {
 	public void StopBGM(){
 		BGMsource.Stop ();
 		BGMsource.clip = null;
+		playingId = SOUND_BGM.NONE;
 	}
 
     public bool CheckSameBGM(SOUND_BGM bgm_no)
