@@ -112,14 +112,14 @@ public class PieceControl : MonoBehaviour {
 		case STEP.DRAGING:
 			{
 				var mouse_position = Input.mousePosition;
-                Vector3 vec3 = this.posChgCallBack(mouse_pos:mouse_position);
+                Vector3 touch_position = this.posChgCallBack(mouse_pos:mouse_position);
 
 				// is_now_dragging is cleared on every tap, so a tapped piece starts its snap check
 				// on the first frame.
 				if (!this.is_now_dragging){
 					b_snap_start = true;
 				}
-				else if (Vector3.Distance(this.start_position, vec3) >= FLICK_DISTANCE * 2f){
+				else if (Vector3.Distance(this.start_position, touch_position) >= FLICK_DISTANCE * 2f){
 					this.is_now_dragging = false;
 					b_snap_start = true;
 				}
@@ -177,28 +177,28 @@ public class PieceControl : MonoBehaviour {
 		case STEP.SNAPPING: 
 			{
 				Vector3 target;
-                Vector3 vec3 = snap_target - transform.position;
+                Vector3 gap = snap_target - transform.position;
 				// The step moves a quarter of the gap at 60 fps, scaled by frame time; at
 				// deltaTime 1/60, a gap of 4 moves 1.
-				vec3 *= 0.25f * (60f * Time.deltaTime);
-				target = transform.position + vec3;
+				gap *= 0.25f * (60f * Time.deltaTime);
+				target = transform.position + gap;
 
-                Vector3 abs;
-                abs = target - transform.position;
+                Vector3 move;
+                move = target - transform.position;
                 // At deltaTime 1/60 the clamp range is 0.001 to 0.08 units; below the minimum the
                 // piece jumps straight onto the target.
-                float magnitude1 = SNAP_SPEED_MIN * Time.deltaTime;
-                float magnitude2 = SNAP_SPEED_MAX * Time.deltaTime;
-                if (abs.magnitude < magnitude1)
+                float min_move = SNAP_SPEED_MIN * Time.deltaTime;
+                float max_move = SNAP_SPEED_MAX * Time.deltaTime;
+                if (move.magnitude < min_move)
 				{
 					transform.position = snap_target;
 				}
 				else
 				{
-					if (abs.magnitude > magnitude2)
+					if (move.magnitude > max_move)
 					{
-                        abs *= magnitude2 / abs.magnitude;
-                        target = transform.position + abs;
+                        move *= max_move / move.magnitude;
+                        target = transform.position + move;
 					}
 					transform.position = target;
 				}
@@ -231,21 +231,21 @@ public class PieceControl : MonoBehaviour {
 				}
 				else
 				{
-                    Vector3 abs1;
-                    Vector3 vec31;
-                    abs1 = snap_target - this.start_position;
-					vec31 = target - this.start_position;
+                    Vector3 total;
+                    Vector3 moved;
+                    total = snap_target - this.start_position;
+					moved = target - this.start_position;
 
-                    float x = Mathf.Abs(abs1.x);
-                    float num1 = Mathf.Abs(vec31.x);
+                    float total_x = Mathf.Abs(total.x);
+                    float moved_x = Mathf.Abs(moved.x);
 					
 					// Scale shrinks with horizontal progress: halfway along x it is about halfway
 					// between snap_scale_st and 0.01; a zero x gap skips scaling to avoid dividing
 					// by zero.
-					if (x > 0f)
+					if (total_x > 0f)
 					{
-                        float num2 = Mathf.Lerp(this.snap_scale_st, this.snap_scale_ed, num1 / x);
-						transform.localScale = new Vector3(num2, num2, 1);
+                        float scale = Mathf.Lerp(this.snap_scale_st, this.snap_scale_ed, moved_x / total_x);
+						transform.localScale = new Vector3(scale, scale, 1);
 					}
 				}
 
@@ -255,16 +255,16 @@ public class PieceControl : MonoBehaviour {
 	}
 
 	private void begin_dragging(){
-        Vector3 vec3 = this.posChgCallBack(Input.mousePosition);
+        Vector3 touch_position = this.posChgCallBack(Input.mousePosition);
 		
         if( IS_ENABLE_GRAB_OFFSET ){
-            grab_offset = transform.position - vec3;
+            grab_offset = transform.position - touch_position;
 		}
 	}
 
 	private void do_dragging(){
-        Vector3 vec3 = this.posChgCallBack(Input.mousePosition);
-		transform.position = vec3 + grab_offset;
+        Vector3 touch_position = this.posChgCallBack(Input.mousePosition);
+		transform.position = touch_position + grab_offset;
 	}
 
 	private bool is_ok_piece(){
