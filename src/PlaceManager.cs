@@ -36,25 +36,25 @@ public class PlaceManager : MonoBehaviour
 						{
 							for (int u=0; u<=4; u++)
 							{
-								Transform sScore = sScene.FindChild ("Layer" + u);
-								if (sScore.gameObject.activeSelf)
+								Transform sLayer = sScene.FindChild ("Layer" + u);
+								if (sLayer.gameObject.activeSelf)
 								{
-									Transform sCharacter = sScore.FindChild ("p" + k.ToString("000"));
-									if (sCharacter != null && sCharacter.gameObject != null && sCharacter.gameObject.activeSelf)
+									Transform sPiece = sLayer.FindChild ("p" + k.ToString("000"));
+									if (sPiece != null && sPiece.gameObject != null && sPiece.gameObject.activeSelf)
 									{
 										// Every active piece needs a CircleCollider2D and a
 										// UISprite.
-										CircleCollider2D circle2D = sCharacter.GetComponent<CircleCollider2D>();
+										CircleCollider2D circle2D = sPiece.GetComponent<CircleCollider2D>();
 										
 										// Keeps the scaled circle at least 0.3. At scale 0.4,
 										// 0.6*0.4=0.24, so radius becomes 0.3/0.4=0.75. Zero or
 										// negative scale keeps 0.6.
 										float radius = 0.6f;
-										if (sCharacter.localScale.x > 0f)
+										if (sPiece.localScale.x > 0f)
 										{
-											if ((sCharacter.localScale.x * 0.6f) < 0.3f)
+											if ((sPiece.localScale.x * 0.6f) < 0.3f)
 											{
-												radius = 0.3f / sCharacter.localScale.x;
+												radius = 0.3f / sPiece.localScale.x;
 											}
 										}
 										// Multiplied by 71 for the collider, so 0.6 becomes 42.6.
@@ -73,7 +73,7 @@ public class PlaceManager : MonoBehaviour
 											output += "p" + k.ToString("000") + "\t";
 										}
 										// Scale times ten, truncated, so 0.45 logs as 4.
-										int wkInt = (int)(sCharacter.localScale.x * 10);
+										int wkInt = (int)(sPiece.localScale.x * 10);
 										if (xmlLog)
 										{
 											output += wkInt.ToString() + ",";
@@ -91,7 +91,7 @@ public class PlaceManager : MonoBehaviour
 											output += u.ToString() + "\t";
 										}
 										// Red channel as a truncated percentage.
-										wkInt = (int)(sCharacter.GetComponent<UISprite>().color.r * 100);
+										wkInt = (int)(sPiece.GetComponent<UISprite>().color.r * 100);
 										if (xmlLog)
 										{
 											output += wkInt.ToString() + ",";
@@ -102,7 +102,7 @@ public class PlaceManager : MonoBehaviour
 										}
 										// Logged as transparency: alpha 1 gives 0 and alpha 0.25
 										// gives 75.
-										wkInt = 100 - (int)(sCharacter.GetComponent<UISprite>().color.a * 100);
+										wkInt = 100 - (int)(sPiece.GetComponent<UISprite>().color.a * 100);
 										if (xmlLog)
 										{
 											output += wkInt.ToString() + ",";
@@ -113,23 +113,23 @@ public class PlaceManager : MonoBehaviour
 										}
 										if (xmlLog)
 										{
-											output += string.Format("{0:0.000}", sCharacter.localPosition.x) + ",";
+											output += string.Format("{0:0.000}", sPiece.localPosition.x) + ",";
 										}
 										else
 										{
-											output += string.Format("{0:0.000}", sCharacter.localPosition.x) + "\t";
+											output += string.Format("{0:0.000}", sPiece.localPosition.x) + "\t";
 										}
 										if (xmlLog)
 										{
-											output += string.Format("{0:0.000}", sCharacter.localPosition.y) + ",";
+											output += string.Format("{0:0.000}", sPiece.localPosition.y) + ",";
 										}
 										else
 										{
-											output += string.Format("{0:0.000}", sCharacter.localPosition.y) + "\t";
+											output += string.Format("{0:0.000}", sPiece.localPosition.y) + "\t";
 										}
 										// World rotation rather than local. Euler angles come back
 										// in 0..360.
-										wkInt = (int)(sCharacter.rotation.eulerAngles.x);
+										wkInt = (int)(sPiece.rotation.eulerAngles.x);
 										if (xmlLog)
 										{
 											output += wkInt.ToString() + ",";
@@ -138,7 +138,7 @@ public class PlaceManager : MonoBehaviour
 										{
 											output += wkInt.ToString() + "\t";
 										}
-										wkInt = (int)(sCharacter.rotation.eulerAngles.y);
+										wkInt = (int)(sPiece.rotation.eulerAngles.y);
 										if (xmlLog)
 										{
 											output += wkInt.ToString() + ",";
@@ -147,7 +147,7 @@ public class PlaceManager : MonoBehaviour
 										{
 											output += wkInt.ToString() + "\t";
 										}
-										wkInt = (int)(sCharacter.rotation.eulerAngles.z);
+										wkInt = (int)(sPiece.rotation.eulerAngles.z);
 										if (xmlLog)
 										{
 											output += wkInt.ToString() + "</item>";
