@@ -154,19 +154,19 @@ public class GameCenterControl : SingletonMonoBehaviour<GameCenterControl> {
 	/// Sends the score.
 	/// </summary>
 	/// <param name="score">Score.</param>
-	/// <param name="leaderborardId">Leaderborard identifier.</param>
-	public void SendScore(int score, string leaderborardId)
+	/// <param name="leaderboardId">Leaderboard identifier.</param>
+	public void SendScore(int score, string leaderboardId)
 	{
-		if( !loginflag || leaderborardId == string.Empty){
+		if( !loginflag || leaderboardId == string.Empty){
 			return;
 		}
 	}
 	
 	// 実績表示
 	/// <summary>
-	/// Shows the achivement.
+	/// Shows the achievements.
 	/// </summary>
-	public void ShowAchivement()
+	public void ShowAchievement()
 	{
 		if( !loginflag){
 			return;
@@ -189,10 +189,10 @@ public class GameCenterControl : SingletonMonoBehaviour<GameCenterControl> {
 	/// <summary>
 	/// Shows the score ranking.
 	/// </summary>
-	/// <param name="leaderborardId">Leaderborard identifier.</param>
-	public void ShowScoreRanking(string leaderborardId)
+	/// <param name="leaderboardId">Leaderboard identifier.</param>
+	public void ShowScoreRanking(string leaderboardId)
 	{	
-		if( !loginflag || leaderborardId == string.Empty){
+		if( !loginflag || leaderboardId == string.Empty){
 			return;
 		}
 	}

@@ -489,13 +489,13 @@ public class GameControl : MonoBehaviour {
 	//第１引数：点数を含んでいるか
 	//第２引数：点数エリア内か
 	//第３引数：通過したかどうか
-	public int calcScore(bool target,bool combo,bool throwgh) {
+	public int calcScore(bool target,bool combo,bool through) {
 		// A hit inside combo range extends the chain. A miss ends it unless it is a pass-through
 		// miss; a pass-through miss keeps the chain as it is.
 		if(target && combo) {
 			//正解したかつ範囲内の場合のみカウント
 			totalComboMaxCount++;
-		}else if(!throwgh) {
+		}else if(!through) {
 			//通過パターンでない場合
 			//連続クリック最大数を取得
 			if(totalComboMax < totalComboMaxCount) {
@@ -568,7 +568,7 @@ public class GameControl : MonoBehaviour {
 		return result;
 	}
 
-	public bool checkComboNGThrowgh(bool target, bool combo_range) {						//点数を含んでいるか、まだ点数と誤差範囲内か
+	public bool checkComboNGThrough(bool target, bool combo_range) {						//点数を含んでいるか、まだ点数と誤差範囲内か
 		// A miss still within combo range passes without ending the chain, but only if it is not
 		// the miss that would reach select_period.
 		return (!target && combo_range && not_target + 1 < select_period) ? true : false;	//外れでも誤差範囲内で連続ミスしていなければ通過

@@ -240,7 +240,7 @@ public class GameFeatObserver : MonoBehaviour {
 		}
 	}
 	
-	void loadExitPoupGF(){
+	void loadExitPopupGF(){
 		AndroidJavaClass plugin = new AndroidJavaClass ("jp.basicinc.gamefeat.android.unity.GameFeatUnityPlugin");
 		AndroidJavaClass  unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
@@ -249,7 +249,7 @@ public class GameFeatObserver : MonoBehaviour {
 		plugin.CallStatic("loadExitPopupAd", activity, "AdGameFeat");
 	}
 	
-	void loadPoupGF(){
+	void loadPopupGF(){
 		AndroidJavaClass plugin = new AndroidJavaClass ("jp.basicinc.gamefeat.android.unity.GameFeatUnityPlugin");
 		AndroidJavaClass  unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
@@ -420,7 +420,7 @@ public class GameFeatObserver : MonoBehaviour {
 	public void ViewExitWall(){
 		switch(NowMode){
 		case MODE.GAMEFEAT:
-			loadExitPoupGF();
+			loadExitPopupGF();
 			break;
 		case MODE.IAD:
 			break;

@@ -659,7 +659,7 @@ public class GlobalDataControl : MonoBehaviour {
 		}
 	}
 
-	public string[] getAchiecementIds() {
+	public string[] getAchievementIds() {
 		List<string> achieveList = new List<string>();
 		//シーンクリアアチーブメントIdの取得
 		if(gameInit.sceneAchieveId!=null && gameInit.sceneAchieveId.Length>0){

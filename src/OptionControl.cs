@@ -163,7 +163,7 @@ public class OptionControl : SingletonMonoBehaviour<OptionControl> {
             {
                 return;
             }
-            GameCenterControl.Instance.ShowAchivement();
+            GameCenterControl.Instance.ShowAchievement();
         },SOUND_SE.SELECT);
 
         this.SetBtnCallBack(this.gameCButton, delegate
@@ -172,7 +172,7 @@ public class OptionControl : SingletonMonoBehaviour<OptionControl> {
             {
                 return;
             }
-            GameCenterControl.Instance.Login(false, data_control.getAchiecementIds());
+            GameCenterControl.Instance.Login(false, data_control.getAchievementIds());
         },SOUND_SE.SELECT);
 
         this.SetBtnCallBack (this.facebookButton, delegate

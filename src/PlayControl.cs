@@ -253,10 +253,10 @@ public class PlayControl : MonoBehaviour {
 				game_control.setButtonTrigger(button_id);
 
 				// コンボ切れかつ失敗だどうか調べる
-				bool ng_throwgh = game_control.checkComboNGThrowgh(is_piece, is_combo_range);
+				bool ng_through = game_control.checkComboNGThrough(is_piece, is_combo_range);
 
 				// 得点を獲得する
-				int point = game_control.calcScore(is_piece, is_combo, ng_throwgh);
+				int point = game_control.calcScore(is_piece, is_combo, ng_through);
 
 				// タッチエフェクト設定
 				setTouchEffect();
@@ -268,7 +268,7 @@ public class PlayControl : MonoBehaviour {
 				setFilterEffect(is_trigger, point);
 
 				// コンボ切れでなければ
-				if(!ng_throwgh){
+				if(!ng_through){
 
 					// コンボボタンの時間軸を切り替え
 					pre_step_timer = step_timer;

@@ -84,7 +84,7 @@ public class TitleSceneControl : MonoBehaviour {
         data_control.setSceneCallBack(this.setSceneActive);
         data_control.setContinueInit(this.setContinueInit);
         data_control.viewAdBanner(true);
-        SingletonMonoBehaviour<GameCenterControl>.Instance.Login(true, data_control.getAchiecementIds());
+        SingletonMonoBehaviour<GameCenterControl>.Instance.Login(true, data_control.getAchievementIds());
 
         SetBtnCallBack(StartButton, () => {
             data_control.playFade(() => {

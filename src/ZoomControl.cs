@@ -39,7 +39,7 @@ public class ZoomControl : MonoBehaviour {
 
 	void SetNormalMode(bool zoomup = true) {
 		nowPer = 0;
-		SetScele();
+		SetScale();
 		SetZoomText();
 		SetRestText();
 		ZoomActualButton.GetComponent<UIButton>().isEnabled = false;
@@ -81,7 +81,7 @@ public class ZoomControl : MonoBehaviour {
 		is_trigger = false;
 	}
 
-	void SetScele() {
+	void SetScale() {
 		if(nowPer == 0) {
 			// Back at level 0, the pan offset and position are reset and scrolling is turned off
 			// so the view cannot stay shifted.
@@ -139,14 +139,14 @@ public class ZoomControl : MonoBehaviour {
 			StartZoom();
 		}
 		
-		SetScele();
+		SetScale();
 		SetZoomText();
 	}
 
 	public void ZoomActual() {
 		if(!is_trigger || nowPer == 0) { return; }
 		nowPer = 0;
-		SetScele();
+		SetScale();
 		SetZoomText();
 		ZoomUpButton.GetComponent<UIButton>().isEnabled = true;
 		ZoomActualButton.GetComponent<UIButton>().isEnabled = false;
