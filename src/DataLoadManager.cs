@@ -32,7 +32,7 @@ public class DataLoadManager : MonoBehaviour
     private PLAY_MODE playMode = PLAY_MODE.NONE;
 
     //分割で使用する文字一覧
-    private char[] spliter = { ',' };
+    private char[] splitter = { ',' };
 
     void Awake()
     {
@@ -92,7 +92,7 @@ public class DataLoadManager : MonoBehaviour
     /// </summary>
     T[] explode<T>(string str)
     {
-        string[] strs = str.Split(spliter);
+        string[] strs = str.Split(splitter);
         T[] list = new T[strs.Length];
         for (int i = 0; i < strs.Length; ++i)
         {
@@ -509,13 +509,13 @@ public class DataLoadManager : MonoBehaviour
             patternRnd = data_control.gameDebug.pattern - 1;
         }
 
-        IDictionary patternsaa = (IDictionary)patterns[patternRnd];
-        IList piecelist = patternsaa["item"] as IList;
+        IDictionary pattern = (IDictionary)patterns[patternRnd];
+        IList piecelist = pattern["item"] as IList;
 
         story.item = new GlobalDataControl.STORY_ITEM[piecelist.Count];
 
         // "search" lists the item ids that are always to be found in this pattern.
-        string search_id    = ConvTo<string>(patternsaa["search"]);
+        string search_id    = ConvTo<string>(pattern["search"]);
         string[] search_id2 = explode<string>(search_id);
 
         string backImgId = string.Empty;
@@ -722,10 +722,10 @@ public class DataLoadManager : MonoBehaviour
         story.back_img       = null;
         // The optional pattern-level othImg uses the item layout plus an eleventh field, a fade
         // flag (1 for on). Without it, back_img stays null.
-        if (patternsaa.Contains("othImg"))
+        if (pattern.Contains("othImg"))
         {
             story.back_img = new GlobalDataControl.STORY_ITEM();
-            string[] backtemp          = explode<string>(ConvTo<string>(patternsaa["othImg"]));
+            string[] backtemp          = explode<string>(ConvTo<string>(pattern["othImg"]));
             story.back_img.id          = int.Parse(backtemp[0]);
             story.back_img.light       = (float.Parse(backtemp[3]) / 100);
             story.back_img.alpha       = (1 - (float.Parse(backtemp[4]) / 100));
@@ -907,13 +907,13 @@ public class DataLoadManager : MonoBehaviour
             // The background number is 1-based and padded to two digits, followed by the layer
             // index. Background 0, layer 2 loads Texture/BG/bg012.
             string bgfile = BGDIR + "bg" + ((int)bg_no + 1).ToString("00") + layer;
-            Texture2D tex2 = Resources.Load(bgfile, typeof(Texture2D)) as Texture2D;
-            if (tex2 != null)
+            Texture2D tex = Resources.Load(bgfile, typeof(Texture2D)) as Texture2D;
+            if (tex != null)
             {
-                image_control.setNowBGImage((LAYER)layer, tex2);
+                image_control.setNowBGImage((LAYER)layer, tex);
             }
             // The texture is released after being handed to image_control.
-            Resources.UnloadAsset(tex2);
+            Resources.UnloadAsset(tex);
         }
     }
 

@@ -8,9 +8,9 @@ public class GUIScale {
 	//表示サイズ設定
 	private float disp_w = 640.0f;
 	private float disp_h = 1136.0f;
-	private float scle_w;
-	private float scle_h;
-	private float scle_b;
+	private float scale_w;
+	private float scale_h;
+	private float scale_b;
 
 	public GUIScale() {
 		calcScale();
@@ -28,8 +28,8 @@ public class GUIScale {
 	public GUIScale(float disp_w, float disp_h, float screen_w, float screen_h) {
 		this.disp_w = disp_w;
 		this.disp_h = disp_h;
-		scle_w = screen_w / disp_w;
-		scle_h = screen_h / disp_h;
+		scale_w = screen_w / disp_w;
+		scale_h = screen_h / disp_h;
 	}
 
 	/// <summary>
@@ -38,20 +38,20 @@ public class GUIScale {
 	/// </summary>
 	public GUIScale(bool width, float value) {
 		value = (value > 0)? value : (width)? disp_w : disp_h;
-		scle_b = (width)? Screen.width / value : Screen.height / value;
+		scale_b = (width)? Screen.width / value : Screen.height / value;
 	}
 
 	//--- property ---//
 	public float displayWidth { get { return disp_w; } }
 	public float displayHeight { get { return disp_h; } }
-	public float scaleWidth { get { return scle_w; } }
-	public float scaleHeight { get { return scle_h; } }
-	public float scaleBase { get { return scle_b; } }
+	public float scaleWidth { get { return scale_w; } }
+	public float scaleHeight { get { return scale_h; } }
+	public float scaleBase { get { return scale_b; } }
 
 	void calcScale() {
 		// For example, 1080 / 640 gives 1.6875.
-		scle_w = Screen.width / disp_w;
-		scle_h = Screen.height / disp_h;
+		scale_w = Screen.width / disp_w;
+		scale_h = Screen.height / disp_h;
 	}
 
 }

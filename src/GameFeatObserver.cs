@@ -292,27 +292,27 @@ public class GameFeatObserver : MonoBehaviour {
 		addata.Dispose();
 		addata = null;
 
-		string[] parcedata = null;
+		string[] parsedata = null;
 		bool chkMybanner = false;
 		bool chkGamefeat = false;
 		try{
-			parcedata = downloaded.Split(',');
+			parsedata = downloaded.Split(',');
 			// Expected format "flag,imageUrl,linkUrl,flag": the house banner is used when field 0
 			// is "true", both URLs are http or https and field 3 is not "true".
-			if(	parcedata[0] == "true" 
-			   && parcedata[1] != null 
-			   && parcedata[1] != string.Empty
-			   && parcedata[2] != null 
-			   && parcedata[2] != string.Empty
-			   && IsWebUrl(parcedata[1])
-			   && IsWebUrl(parcedata[2])
-			   &&  parcedata[3] != "true" ){
+			if(	parsedata[0] == "true" 
+			   && parsedata[1] != null 
+			   && parsedata[1] != string.Empty
+			   && parsedata[2] != null 
+			   && parsedata[2] != string.Empty
+			   && IsWebUrl(parsedata[1])
+			   && IsWebUrl(parsedata[2])
+			   &&  parsedata[3] != "true" ){
 				chkMybanner = true;
 
 			}
 			// Field 3 equal to "true" leaves the current mode unchanged; fewer than four fields
 			// throws and aborts with no change.
-			if(!chkMybanner && parcedata[3] != "true" ){
+			if(!chkMybanner && parsedata[3] != "true" ){
 				chkGamefeat = true;
 			}
 		}catch{
@@ -320,7 +320,7 @@ public class GameFeatObserver : MonoBehaviour {
 		}
 		
 		if(chkMybanner){
-			WWW adbannerurl = new WWW(parcedata[1]);
+			WWW adbannerurl = new WWW(parsedata[1]);
 			yield return adbannerurl;
 
 			// A failed image download keeps GameFeat mode.
@@ -338,7 +338,7 @@ public class GameFeatObserver : MonoBehaviour {
 			NGUITools.SetActive(appliButton, false);
 			try{
 				myBanner.GetComponent<UITexture>().mainTexture = bannerTexture;
-				MyAdurl = parcedata[2];
+				MyAdurl = parsedata[2];
 				SetBtnCallBack(myBanner, () => {
 					// The link is checked again at tap time, and only while the banner mode is
 					// active.
@@ -354,7 +354,7 @@ public class GameFeatObserver : MonoBehaviour {
 			adbannerurl = null;
 		}else if(chkGamefeat){
 			NowMode = MODE.GAMEFEAT;
-		}else if(parcedata[3] != "true"){
+		}else if(parsedata[3] != "true"){
 			NowMode = MODE.NONE;
 		}
 	}

@@ -1160,12 +1160,12 @@ public class GlobalDataControl : MonoBehaviour {
 			);
 			// The binder must be set before Deserialize, so unexpected types are rejected while
 			// the stream is read.
-			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter cereal =
+			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
 				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 			//保存データの型以外は読み込まない
-			cereal.Binder = new SaveDataBinder();
+			formatter.Binder = new SaveDataBinder();
 			//読み込み
-			obj = cereal.Deserialize(fileStream);
+			obj = formatter.Deserialize(fileStream);
 			//ファイルストリームを終了する
 			fileStream.Close();
 		}catch{
@@ -1189,10 +1189,10 @@ public class GlobalDataControl : MonoBehaviour {
 				System.IO.FileAccess.Write
 			);
 			//オブジェクトをシリアライズ（バイト列にする）する人を作る
-			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter cereal =
+			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
 				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 			//objectをfileStreamに保存する
-			cereal.Serialize(fileStream,obj);
+			formatter.Serialize(fileStream,obj);
 			//ファイルストリームを終了する
 			fileStream.Close();
 		}catch{

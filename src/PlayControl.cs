@@ -1247,24 +1247,24 @@ public class PlayControl : MonoBehaviour {
 			int rndId = -1;
 
 			// ヒント対象アイテムを分割
-			string[] strBuilder = pieceStr.Split(',');
+			string[] pieceIds = pieceStr.Split(',');
 
 
 			// Split on an empty string yields one empty element, so the empty check guards
 			// int.Parse.
-			if(pieceStr != string.Empty && strBuilder.Length > 0){
+			if(pieceStr != string.Empty && pieceIds.Length > 0){
 
 				// ヒント番号抽選
-				int rndNoEle = UnityEngine.Random.Range(0,strBuilder.Length);
+				int rndNoEle = UnityEngine.Random.Range(0,pieceIds.Length);
 
 				// ランダムにとってきたヒント対象アイテムを一個とる。
-				for(int ii = 0; ii < strBuilder.Length; ii ++){
+				for(int ii = 0; ii < pieceIds.Length; ii ++){
 
 					// もしかぶっていたら
 					if(ii == rndNoEle){
 
 						// ヒント出したいアイテム
-						rndId = int.Parse(strBuilder[ii]);
+						rndId = int.Parse(pieceIds[ii]);
 
 						// 抜ける
 						break;

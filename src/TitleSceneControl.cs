@@ -27,7 +27,7 @@ public class TitleSceneControl : MonoBehaviour {
     private bool specialloadok = false;
     private bool shop_IsInited = false;
     private PLAY_MODE selectPlayMode;
-    private int seceneNo;
+    private int sceneNo;
     private int endNo;
     private float load_interval = 1.5f;
 
@@ -288,8 +288,8 @@ public class TitleSceneControl : MonoBehaviour {
 
                 SetBtnCallBack(objScene.gameObject, () => {
                     GameObject _obj = UIButton.current.gameObject;
-                    seceneNo = int.Parse(_obj.name.Replace("Scene", string.Empty));
-                    data_control.story.story_now = data_control.saveData.nextno = seceneNo;
+                    sceneNo = int.Parse(_obj.name.Replace("Scene", string.Empty));
+                    data_control.story.story_now = data_control.saveData.nextno = sceneNo;
                     data_control.story.ending = data_control.saveData.endno = 0;
                     data_control.saveData.storyfinal = false;
                     data_control.savePlayModeToPlayerPrefs(selectPlayMode);
@@ -463,9 +463,9 @@ public class TitleSceneControl : MonoBehaviour {
             
             SetBtnCallBack(tfTarget.gameObject, () => {
                 GameObject _obj = UIButton.current.gameObject;
-                seceneNo = int.Parse(_obj.name.Replace("Scene", string.Empty));
+                sceneNo = int.Parse(_obj.name.Replace("Scene", string.Empty));
                 endNo = 0;
-                tfParameter.FindChild("Scene").GetComponent<UILabel>().text = "Scene" + seceneNo.ToString("00");
+                tfParameter.FindChild("Scene").GetComponent<UILabel>().text = "Scene" + sceneNo.ToString("00");
                 NGUITools.SetActive(tfParameter.gameObject, true);
             }, SOUND_SE.SELECT);
         }
@@ -555,7 +555,7 @@ public class TitleSceneControl : MonoBehaviour {
             data_control.story.ending = data_control.saveData.endno = endNo;
             data_control.saveData.storyfinal = true;
         } else {
-            data_control.story.story_now = data_control.saveData.nextno = seceneNo;
+            data_control.story.story_now = data_control.saveData.nextno = sceneNo;
             data_control.story.ending = data_control.saveData.endno = 0;
             data_control.saveData.storyfinal = false;
         }
