@@ -73,7 +73,7 @@ public class GlobalDataControl : MonoBehaviour {
 	private int				happyEndingNoEasy = 4;						//ハッピーエンddんぐ前の値
 	private int				happyEndingNoNormal = 5;						//ハッピーエンddんぐ前の値
 	private int				happyEndingNoHard = 99;						//ハッピーエンddんぐ前の値
-	public  int				continueLifeMax = 99;								// Comman-25, New - Start
+	public  int				continueLifeMax = 99;
 
 	//表示情報
 	public delegate void	SceneCallBack(bool value);
@@ -124,7 +124,7 @@ public class GlobalDataControl : MonoBehaviour {
 		public int[]			nextno			= null;
 		public int[]			endno			= null;
 		public int[]			bonus			= null;
-		public int[][]			get_list		= null;		// Comman-38 周回プレイ
+		public int[][]			get_list		= null;		// 周回プレイ
 		public STORY_BASE[]		rankBase		= null;
 		public string[]			clearAddMess	= {string.Empty,string.Empty};
 	}
@@ -188,7 +188,7 @@ public class GlobalDataControl : MonoBehaviour {
 		public int layerAll			= 5;			//レイヤーの数
 		public int rankAll			= 5;			//ランクの数
 
-		public int endAll			= 100;			// Comman-28 エンディング見るオプション, New
+		public int endAll			= 100;			// エンディング見るオプション
 
 		public bool piecePosCalc	= false;		// ピースが規定のX軸、Y軸におさまっているかチェックするかどうか
 
@@ -514,7 +514,6 @@ public class GlobalDataControl : MonoBehaviour {
 		case STORY_STATUS.CLEAR:
 			//セーブデタを保存すると、nextnoにsaveData.nextnoが入る
 
-			//Comman-25へ変更
 			if( saveClearData() ){ // 最終ステージ
 				//ターンクリア画面へ飛ぶ。ここだけ特殊で次の画面が二択。
 				story.status = STORY_STATUS.ENDING;
@@ -534,7 +533,6 @@ public class GlobalDataControl : MonoBehaviour {
 		case STORY_STATUS.TOTAL:
 			//タイトルへ飛ぶ
 
-			// Comman-25, New - Start
 			if (scenecontinue) {
 				//Continueの設定を先に行なう
 				saveContinueData();
@@ -696,7 +694,6 @@ public class GlobalDataControl : MonoBehaviour {
 		return achieveList.ToArray();
 	}
 
-	//Comman-25
 	public bool saveContinueData() {
 
 		// Easy's life (99) equals continueLifeMax, so Easy, like a purchased copy, never loses a
@@ -748,7 +745,6 @@ public class GlobalDataControl : MonoBehaviour {
 		return true;
 	}
 
-	//Comman-25
 	public bool saveClearData(){
 		bool          storyfinal    = false;
 		//次のストーリをセット
