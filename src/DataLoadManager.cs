@@ -151,7 +151,7 @@ public class DataLoadManager : MonoBehaviour
         {
             // A bool must be written as an integer: 1 gives true, and any other integer gives
             // false. Text such as "true" is not an integer, so int.Parse throws on it.
-            return (T)(object)(int.Parse(str) == 1 ? true : false);
+            return (T)(object)(int.Parse(str) == 1);
         }
         else if (typeof(T) == typeof(int))
         {
@@ -460,7 +460,7 @@ public class DataLoadManager : MonoBehaviour
                 story.mess[mlc].layer_id   = (LAYER)int.Parse(bgtemp[1]);
                 // The bgChg fields are bg id, layer id, fade flag (1 for on), and fade from/to
                 // percentages, so 50 becomes 0.5.
-                story.mess[mlc].fade       = (int.Parse(bgtemp[2]) == 1 ? true : false);
+                story.mess[mlc].fade       = (int.Parse(bgtemp[2]) == 1);
                 story.mess[mlc].fadeFrom   = (float.Parse(bgtemp[3]) / 100);
                 story.mess[mlc].fadeTo     = (float.Parse(bgtemp[4]) / 100);
             }

@@ -471,7 +471,7 @@ public class GameControl : MonoBehaviour {
 	//第１引数：BUTTON型番号
 	public bool getTriggerStatus(BUTTON id) {
 		//グローバルトリガー、ローカルトリガーがNONEの場合
-		return (this.data_control.IsTriggerPermission && this.is_trigger == BUTTON.NONE && !this.IsOtherActive) ? true : false;
+		return this.data_control.IsTriggerPermission && this.is_trigger == BUTTON.NONE && !this.IsOtherActive;
 	}
 
 	public void setSceneActive(bool value) {
@@ -571,6 +571,6 @@ public class GameControl : MonoBehaviour {
 	public bool checkComboNGThrough(bool target, bool combo_range) {						//点数を含んでいるか、まだ点数と誤差範囲内か
 		// A miss still within combo range passes without ending the chain, but only if it is not
 		// the miss that would reach select_period.
-		return (!target && combo_range && not_target + 1 < select_period) ? true : false;	//外れでも誤差範囲内で連続ミスしていなければ通過
+		return !target && combo_range && not_target + 1 < select_period;	//外れでも誤差範囲内で連続ミスしていなければ通過
 	}
 }

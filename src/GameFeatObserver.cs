@@ -38,7 +38,7 @@ public class GameFeatObserver : MonoBehaviour {
 	AndroidJavaObject activity;
 	
 	public bool IsMyBanner{
-		get{ return NowMode == MODE.MYBANNER ? true : false;}
+		get{ return NowMode == MODE.MYBANNER;}
 	}
 	public bool IsActive{
 		get{ return viewFlag;}

@@ -592,10 +592,10 @@ public class GlobalDataControl : MonoBehaviour {
 					return adGameFeat.IsMyBanner;
 	}
 
-	public bool isStart(){ return (story.status==STORY_STATUS.START)?true:false; }
-	public bool isOpening(){ return (story.status==STORY_STATUS.OPENING)?true:false; }
-	public bool isClear(){ return (story.status==STORY_STATUS.CLEAR)?true:false; }
-	public bool isEnding(){ return (story.status==STORY_STATUS.ENDING)?true:false; }
+	public bool isStart(){ return story.status==STORY_STATUS.START; }
+	public bool isOpening(){ return story.status==STORY_STATUS.OPENING; }
+	public bool isClear(){ return story.status==STORY_STATUS.CLEAR; }
+	public bool isEnding(){ return story.status==STORY_STATUS.ENDING; }
 
 	public bool checkPreView(){
 		bool view=false;
@@ -956,7 +956,7 @@ public class GlobalDataControl : MonoBehaviour {
 				//クリア状況、ランクなどを，で分けて配列にいれる
 				string [] strX = sceneClear.Split(','); 
 				//各値を変数に入れる
-				saveData.scene[i].clear    = (strX[0]=="1")?true:false;
+				saveData.scene[i].clear    = strX[0]=="1";
 				saveData.scene[i].rank     = int.Parse(strX[1]);
 				saveData.scene[i].point    = int.Parse(strX[2]);
 				saveData.scene[i].combo    = int.Parse(strX[3]);
@@ -993,7 +993,7 @@ public class GlobalDataControl : MonoBehaviour {
 				string[] scenes = viewscene.Split(',');
 				for(int i=0;i<sceneCnt;i++){
 					if(i>=scenes.Length){ saveData.viewscene[i] = false; }
-					else                { saveData.viewscene[i] = (scenes[i]=="1")?true:false; }
+					else                { saveData.viewscene[i] = scenes[i]=="1"; }
 				}
 			}catch{
 				saveData.viewscene   = new bool[sceneCnt];

@@ -131,7 +131,7 @@ public class PlayControl : MonoBehaviour {
 		get{
 			// Counts up through FinishPiece; with an empty search list, piece_srh is 0 and the
 			// round counts as cleared at once.
-			return (piece_get >= piece_srh) ? true : false;
+			return piece_get >= piece_srh;
 		}
 	}
 
@@ -140,7 +140,7 @@ public class PlayControl : MonoBehaviour {
 	//--------------------------------------------------
 	private bool is_piece{
 		get{
-			return (is_trigger == BUTTON.PIECE) ? true : false; 
+			return is_trigger == BUTTON.PIECE;
 		}
 	}
 
@@ -151,7 +151,7 @@ public class PlayControl : MonoBehaviour {
 		get{
 			// Strict less-than: with combo_interval at 0 the gap can never be shorter, so no tap
 			// ever falls in combo range.
-			return (((step_timer - pre_step_timer) < combo_interval)) ? true : false;
+			return (step_timer - pre_step_timer) < combo_interval;
 		}
 	}
 	
@@ -161,7 +161,7 @@ public class PlayControl : MonoBehaviour {
 					(pre_trigger == BUTTON.PIECE) &&
 					(is_trigger == BUTTON.PIECE) &&
 					 is_combo_range
-					) ? true : false;
+					);
 		}
 	}	
 
@@ -467,7 +467,7 @@ public class PlayControl : MonoBehaviour {
 	public bool getTriggerStatus(BUTTON id){
 		// A tap is accepted only while GameControl allows input and no earlier tap is still
 		// waiting to be handled this frame.
-		return (game_control.getTriggerStatus(button_id) && (is_trigger == BUTTON.NONE)) ? true : false;
+		return game_control.getTriggerStatus(button_id) && (is_trigger == BUTTON.NONE);
 	}
 
 	//--------------------------------------------------

@@ -108,7 +108,7 @@ public class PlayerPrefControl
 				try {
 						// Only the exact text "1" reads as true; anything else, including "True",
 						// gives false unless an exception occurs.
-						value = GetCipherData (type, defaultValue.ToString ()) == "1" ? true : false;
+						value = GetCipherData (type, defaultValue.ToString ()) == "1";
 
 				} catch {
 				}
@@ -152,7 +152,7 @@ public class PlayerPrefControl
 						int deftoint = defaultValue == true ? 1 : 0;
 						// Stored as 1 or 0 under the plain enum name; any other stored int reads
 						// as false.
-						value = PlayerPrefs.GetInt (type.ToString (), deftoint) == 1 ? true : false;
+						value = PlayerPrefs.GetInt (type.ToString (), deftoint) == 1;
 
 				} catch {
 				}

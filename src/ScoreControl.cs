@@ -101,7 +101,7 @@ public class ScoreControl : MonoBehaviour {
 
 	
 	public bool isActive(){
-		return (targetNum!=currentNum) ? true : false;
+		return targetNum!=currentNum;
 	}
 
 }

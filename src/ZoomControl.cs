@@ -77,7 +77,7 @@ public class ZoomControl : MonoBehaviour {
 			yield return new WaitForSeconds(1);
 			limittime -= 1;
 		}
-		SetNormalMode(limitcount > 0 ? true : false);
+		SetNormalMode(limitcount > 0);
 		is_trigger = false;
 	}
 
