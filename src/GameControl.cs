@@ -362,7 +362,7 @@ public class GameControl : MonoBehaviour {
 			GameObject BackGround = MainPanel.transform.FindChild("LayerScroll").FindChild("Layers").FindChild("Layer"+i).FindChild("BackGround").gameObject;
 			if(i < bg_num) {
 				//背景画像表示
-				BackGround.GetComponent<UITexture>().mainTexture = (Texture)image_control.getNowBGImage((LAYER)i);
+				BackGround.GetComponent<UITexture>().mainTexture = image_control.getNowBGImage((LAYER)i);
 				if(i < data_control.story.back.Length) {
 					//明度取得
 					if(i == 0 && BackGround.GetComponent<TweenColor>() != null) {

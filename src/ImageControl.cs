@@ -148,7 +148,7 @@ public class ImageControl : MonoBehaviour
 	public float getLayerScalePiece(int scale)
 	{
 		// Scale is in tenths, e.g. 15 gives 1.5f.
-		return (float)scale / 10.0f;
+		return scale / 10.0f;
 	}
 
 	/**

@@ -262,7 +262,7 @@ public class MessageControl : MonoBehaviour {
 		int count = image_control.getBGImageLayerCount(bg);
 		for(int i = 0; i < bgLayer.Length; i++){
 			if(i < count){
-				bgLayer[i].GetComponent<UITexture>().mainTexture = (Texture)image_control.getNowBGImage((LAYER)i);
+				bgLayer[i].GetComponent<UITexture>().mainTexture = image_control.getNowBGImage((LAYER)i);
 				setLayerAlpha(i, 1.0f);
 				NGUITools.SetActive(bgLayer[i], true);
 			}else{

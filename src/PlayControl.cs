@@ -551,7 +551,7 @@ public class PlayControl : MonoBehaviour {
 					try{
 						pieceName = data_control.gameInit.pieceName[piece_srh_list[ii]];
 
-					}catch(System.Exception e){
+					}catch{
 						// もし何かしら、ミスっていたら。
 					}
 
@@ -697,11 +697,8 @@ public class PlayControl : MonoBehaviour {
 		// 探すアイテムの出現数
 		piece_srh = data_control.story.search_list[data_control.story.round_now - 1].Length;
 
-		// メモしていた探すアイテム配列を取得
-		piece_srh_list = new int[piece_srh];
-
 		// 探すアイテム取得
-		piece_srh_list = (int[])data_control.story.search_list.GetValue(data_control.story.round_now - 1);
+		piece_srh_list = data_control.story.search_list[data_control.story.round_now - 1];
 
 		// 探すアイテムを見せる処理
 		if(data_control.story.search_mode == SEARCH_MODE.SILHOUETTE ||
@@ -771,7 +768,7 @@ public class PlayControl : MonoBehaviour {
 					// for slots that stay hidden.
 					pieceName = data_control.gameInit.pieceName[piece_srh_list[ii]];
 
-				}catch(System.Exception e){
+				}catch{
 					// もし何かしら、ミスっていたら。
 				}
 

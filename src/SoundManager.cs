@@ -130,7 +130,7 @@ public class SoundManager : MonoBehaviour {
 			return;
 		}
         
-        playingId = (SOUND_BGM)no;
+        playingId = bgm_no;
 		BGMsource.Stop();
         BGMsource.clip = BGM[no];
         // When muted the clip is still set and remembered, so unmuting can resume it.

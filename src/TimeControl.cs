@@ -115,7 +115,7 @@ public class TimeControl : MonoBehaviour {
 	}
 
 	public static string timeToString(float timer) {
-		int ntimer = (int)Mathf.FloorToInt(timer);
+		int ntimer = Mathf.FloorToInt(timer);
 		int min = Mathf.FloorToInt(ntimer / 60);
 		int sec = ntimer % 60;
 		return string.Format("{0:00}:{1:00}", min, sec);

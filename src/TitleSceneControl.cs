@@ -198,12 +198,12 @@ public class TitleSceneControl : MonoBehaviour {
         yield return new WaitForSeconds(load_interval);
         sound_control.PlaySE(SOUND_SE.WALK);
 
-        if ((int)selectMode < (int)PLAY_MODE.EASY || (int)PLAY_MODE.HARD < (int)selectMode) {
+        if (selectMode < PLAY_MODE.EASY || PLAY_MODE.HARD < selectMode) {
             data_control.viewAdBanner(false);
             data_control.changeNextScene();
         } else {
             data_control.initSaveData();
-            data_control.savePlayModeToPlayerPrefs((PLAY_MODE)selectMode);
+            data_control.savePlayModeToPlayerPrefs(selectMode);
             data_control.viewAdBanner(false);
             data_control.changeNextScene();
         }
