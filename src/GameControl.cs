@@ -434,7 +434,7 @@ public class GameControl : MonoBehaviour {
 		if(data_control.story.rankBase[data_control.story.story_now-1].time > 1) {
 			time_control.startTimer(data_control.story.rankBase[data_control.story.story_now-1].time);
 		}else {
-			time_control.startTimer(3600.0f);	//無制限1時間
+			time_control.startTimer(TimeControl.TIMER_SECOND_MAX);	//無制限1時間
 		}
 	}
 	//番号指定メソッドのラッパー
