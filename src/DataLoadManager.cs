@@ -516,7 +516,7 @@ public class DataLoadManager : MonoBehaviour
 
         // "search" lists the item ids that are always to be found in this pattern.
         string search_id    = ConvTo<string>(pattern["search"]);
-        string[] search_id2 = explode<string>(search_id);
+        string[] search_ids = explode<string>(search_id);
 
         string backImgId = string.Empty;
 
@@ -531,7 +531,7 @@ public class DataLoadManager : MonoBehaviour
             
             // Items not in the search list are collected as candidates to fill the remaining
             // search slots.
-            if (this.compare(ref search_id2, ref val) == false)
+            if (this.compare(ref search_ids, ref val) == false)
             {
                 if (backImgId != string.Empty)
                 {
@@ -644,21 +644,21 @@ public class DataLoadManager : MonoBehaviour
         
         // Non-search items are shuffled so that a random subset fills the slots the fixed search
         // list leaves.
-        string[] backlist2 = explode<string>(backImgId);
-        this.shuffle<string>(ref backlist2);
+        string[] back_ids = explode<string>(backImgId);
+        this.shuffle<string>(ref back_ids);
 
-        string search_id3 = search_id;
+        string search_all = search_id;
 
         // For example, 3 fixed ids and searchEnd 8 draw 5 filler items. There must be at least
         // that many non-search items in the pattern.
-        int backMin = searchEnd - search_id2.Length;
+        int backMin = searchEnd - search_ids.Length;
         for (int i = 0; i < backMin; ++i)
         {
-            search_id3 += ",";
-            search_id3 += backlist2[i];
+            search_all += ",";
+            search_all += back_ids[i];
         }
 
-        int[] searchNums = explode<int>(search_id3);
+        int[] searchNums = explode<int>(search_all);
         // The combined list is shuffled before it is split, so fixed and filler items mix across
         // rounds.
         this.shuffle<int>(ref searchNums);

@@ -111,8 +111,8 @@ public class RankManager : MonoBehaviour {
 			// plus the full time bonus.
 			int comboMaxPoint = getComboPoint(base_rank.itemcount-1);
 			int base_point = base_rank.itemcount * BasePoint;
-			int base_point2 = (int)(base_point * TimeBonusPar);
-			int maxpoint =  comboMaxPoint + base_point + base_point2;
+			int time_point_max = (int)(base_point * TimeBonusPar);
+			int maxpoint =  comboMaxPoint + base_point + time_point_max;
 		
 			float point_par = Mathf.Ceil((((float)point + (float)timepoint) / maxpoint) * 100);
 			int[] rankarr = getRankRange();
